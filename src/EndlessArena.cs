@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Evrario.Utils;
+using Kanga.Utils;
 using Core;
 using Core.Ads;
 using Core.Analytics;
@@ -97,12 +97,12 @@ public class EndlessArena : Arena {
 		HandleRecievedGameSettings();
 		m_numTimesSeenSpount = PlayerPrefs.GetInt(SEEN_SPOUT_COUNT_KEY, 0);
 
-		EvrarioEvents.GameSettingsUpdated += HandleRecievedGameSettings;
+		KangaEvents.GameSettingsUpdated += HandleRecievedGameSettings;
 		GameplayEvents.SetInteraction += HandleInteraction;
 	}
 
 	protected override void OnDestroy() {
-		EvrarioEvents.GameSettingsUpdated -= HandleRecievedGameSettings;
+		KangaEvents.GameSettingsUpdated -= HandleRecievedGameSettings;
 		GameplayEvents.SetInteraction -= HandleInteraction;
 	}
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Evrario.Utils;
+using Kanga.Utils;
 using Core;
 using Core.Analytics;
 using Core.Utils;

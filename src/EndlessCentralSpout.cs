@@ -1,5 +1,5 @@
 using UnityEngine;
-using Evrario.Utils;
+using Kanga.Utils;
 using Core.Utils;
 using Core.Audio;
 

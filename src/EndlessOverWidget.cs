@@ -3,8 +3,8 @@ using Core.Analytics;
 using Core.Events;
 using Core.Utils;
 using Core.XP;
-using Evrario;
-using EvrarioObjects;
+using Kanga;
+using KangaObjects;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Evrario.Utils;
+using Kanga.Utils;
 using Core.Analytics;
 using Core.Ads;
 using Core.Audio;

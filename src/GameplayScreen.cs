@@ -7,10 +7,10 @@ using Core.Facebook;
 using Core.Events;
 using Core.Localisation;
 using Core.Utils;
-using Evrario;
-using Evrario.Utils;
-using EvrarioObjects;
-using EvrarioServer;
+using Kanga;
+using Kanga.Utils;
+using KangaObjects;
+using KangaServer;
 using Spillz.Frontend;
 using TouchScript.Gestures;
 using UI;
@@ -189,7 +189,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         AREvents.SurfaceLost += HandleARSurfaceLostEvent;
         AREvents.PlatformPlaced += HandlePlatformPlacedEvent;
         GameplayEvents.ShapePressed += HandleShapePressed;
-        EvrarioEvents.GameSettingsUpdated += HandleRecievedGameSettings;
+        KangaEvents.GameSettingsUpdated += HandleRecievedGameSettings;
         GameplayEvents.GamePaused += HandleGamePaused;
         GameplayEvents.ShowNoConnection += ShowPopUpNoConnection;
 
@@ -249,7 +249,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         AREvents.SurfaceLost -= HandleARSurfaceLostEvent;
         AREvents.PlatformPlaced -= HandlePlatformPlacedEvent;
         GameplayEvents.ShapePressed -= HandleShapePressed;
-        EvrarioEvents.GameSettingsUpdated -= HandleRecievedGameSettings;
+        KangaEvents.GameSettingsUpdated -= HandleRecievedGameSettings;
         GameplayEvents.GamePaused -= HandleGamePaused;
         GameplayEvents.ShowNoConnection -= ShowPopUpNoConnection;
     }

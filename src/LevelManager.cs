@@ -253,7 +253,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
         m_justPlayedLevel = -1;
     }
 
-    public Cup[] GetCups(bool isAR)
+    public Cup[] GetCups(bool isAR = false)
     {
         List<Cup> cups = new List<Cup>();
 

@@ -1,5 +1,5 @@
 using Core.Localisation;
-using Evrario.Market;
+using Kanga.Market;
 using System.Collections.Generic;
 using UI;
 using UnityEngine;
@@ -10,7 +10,7 @@ using Core.Analytics;
 using Core.Events;
 using Core.Ads;
 using Core.Audio;
-using Evrario.Tracking;
+using Kanga.Tracking;
 using Facebook.Unity;
 using CrossPromotion;
 using Ionic.Zlib;
@@ -374,7 +374,7 @@ public class StartScreen : XPBarScreen
 
         // Only one promotion is created: featured when allowed and a model is set, otherwise
         // ambient. Each Start creates a new instance.
-        bool showCrossPromotionFeatured = MonoSingleton<Evrario.CrossPromotionManager>.Instance.CanShowCrossPromotionAtLocation(CrossPromotionLocations.FEATURED);
+        bool showCrossPromotionFeatured = MonoSingleton<Kanga.CrossPromotionManager>.Instance.CanShowCrossPromotionAtLocation(CrossPromotionLocations.FEATURED);
 
         //Instantiate the FEATURED if it hasn't already been instantiated
         if (m_crossPromotionFeaturedModel != null && showCrossPromotionFeatured == true)

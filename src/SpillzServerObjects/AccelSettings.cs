@@ -1,4 +1,4 @@
-using Evrario;
+using Kanga;
 using System.Linq.Expressions;
 
 namespace SpillzServerObjects
