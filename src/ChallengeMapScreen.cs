@@ -127,6 +127,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
         //This screens events
         GeneralEvents.SystemBackPressed += OnBackClicked;
         AdEvents.AdsAvailability        += CheckNoAds;
+        RateAppManager.ShowRateApp      += HandleShowRateApp;
         //Generic values
         CalculateGenericValues();
         //Initial settings
@@ -137,6 +138,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
     {
         GeneralEvents.SystemBackPressed -= OnBackClicked;
         AdEvents.AdsAvailability        -= CheckNoAds;
+        RateAppManager.ShowRateApp      -= HandleShowRateApp;
         base.OnDestroy();
     }
 

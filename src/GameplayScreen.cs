@@ -619,6 +619,11 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         {
             CreateSingleMilestone();
         }
+        else
+        {
+            m_leaderboardServer = new LeaderboardServer(this);
+            m_leaderboardServer.RequestLeaderboard("endless");
+        }
 
         ReorderPauseMenu();
     }

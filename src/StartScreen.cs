@@ -115,6 +115,8 @@ public class StartScreen : XPBarScreen
         // is read once per Start.
         m_dailyChallengeButtons.SetActive(settings.dailyChallengeSettings.active);
         m_normalButtons.SetActive(!settings.dailyChallengeSettings.active);
+        if (settings.dailyChallengeSettings.active && PlayerPrefs.GetInt(GameplayScreen.CHALLENGES_BEATEN_KEY, 0) >= settings.dailyChallengeSettings.challengesBeforePopup && MonoSingleton<DailyChallenges>.Instance.GetCurrentRank() == -1)
+            m_popupDailyChallenge = PopupBase.ShowPopup<PopUpDailyChallenge>(PopUpDailyChallenge.PREFAB_NAME);
 
         CrossPromotionInterstitialPopup.TryShowBootPromotionInterstitial();
         GenerateCrossPromotion();
@@ -125,6 +127,7 @@ public class StartScreen : XPBarScreen
     {
         m_rankingButton.SetActive(false);
         base.OnEnable();
+        RateAppManager.ShowRateApp += HandleShowRateApp;
 
         // Particles are shown only when the splash screen FPS check did not flag the device as
         // slow.
@@ -178,6 +181,7 @@ public class StartScreen : XPBarScreen
     protected override void OnDisable()
     {
         base.OnDisable();
+        RateAppManager.ShowRateApp -= HandleShowRateApp;
 
         GeneralEvents.FacebookAccountSwapped -= HandleFacebookAccountSwapped;
         GeneralEvents.SystemBackPressed -= OnSystemBackButtonPressed;

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// A ball spilled from the cup; the physics body does the rest.
+/// </summary>
+public class Ball : MonoBehaviour
+{
+    /// <summary>
+    /// Changes the ball's velocity by the given amount at once, whatever its mass.
+    /// </summary>
+    public void AddVelocity2D(Vector2 velocity)
+    {
+        Rigidbody2D body = GetComponent<Rigidbody2D>();
+        if (body != null)
+        {
+            body.AddForce(velocity * body.mass, ForceMode2D.Impulse);
+        }
+    }
+}
