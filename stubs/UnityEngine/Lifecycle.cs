@@ -71,46 +71,44 @@ namespace UnityEngine
 		internal static readonly List<KeyValuePair<Object, float>> s_pendingDestroys = new List<KeyValuePair<Object, float>>();
 		internal static readonly Dictionary<string, Object> s_resources = new Dictionary<string, Object>();
 		internal static int s_frame;
-		private static readonly Dictionary<(Type, string), MethodInfo[]> s_methods = new Dictionary<(Type, string), MethodInfo[]>();
+		private static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
 
 		internal static bool IsRunning(GameObject go)
 		{
 			return go != null && !go.m_destroyed && !go.m_template && go.activeInHierarchy;
 		}
 
-		// The message's methods on the most derived class that declares one, any access level.
-		private static MethodInfo[] Find(Type type, string name)
+		// The message's method with that many parameters on the most derived class declaring one, any access level.
+		private static MethodInfo Find(Type type, string name, int parameters)
 		{
-			if (!s_methods.TryGetValue((type, name), out MethodInfo[] found))
+			if (!s_methods.TryGetValue((type, name + parameters), out MethodInfo found))
 			{
-				found = new MethodInfo[0];
-				for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 				{
 					found = t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-						.Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition).ToArray();
-					if (found.Length > 0)
-					{
-						break;
-					}
+						.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameters && !m.IsGenericMethodDefinition);
 				}
-				s_methods[(type, name)] = found;
+				s_methods[(type, name + parameters)] = found;
 			}
 			return found;
 		}
 
-		internal static bool Has(object target, string name) { return Find(target.GetType(), name).Length > 0; }
+		internal static bool Has(object target, string name) { return Find(target.GetType(), name, 0) != null; }
 
 		internal static object Call(object target, string name)
 		{
-			MethodInfo method = Find(target.GetType(), name).FirstOrDefault(m => m.GetParameters().Length == 0);
+			MethodInfo method = Find(target.GetType(), name, 0);
 			return method == null ? null : Invoke(target, method, null);
 		}
 
 		internal static bool Send(object target, string name, object value)
 		{
-			MethodInfo[] methods = Find(target.GetType(), name);
-			MethodInfo method = methods.FirstOrDefault(m => m.GetParameters().Length == 1 && (value == null ? !m.GetParameters()[0].ParameterType.IsValueType : m.GetParameters()[0].ParameterType.IsInstanceOfType(value)))
-				?? methods.FirstOrDefault(m => m.GetParameters().Length == 0);
+			MethodInfo method = Find(target.GetType(), name, 1);
+			Type parameter = method?.GetParameters()[0].ParameterType;
+			if (method == null || (value == null ? parameter.IsValueType : !parameter.IsInstanceOfType(value)))
+			{
+				method = Find(target.GetType(), name, 0);
+			}
 			if (method == null)
 			{
 				return false;

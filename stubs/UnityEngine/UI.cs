@@ -16,7 +16,6 @@ namespace UnityEngine.Events
 		public void RemoveAllListeners() { m_listeners.Clear(); }
 		public void Invoke() { foreach (UnityAction listener in m_listeners.ToArray()) listener(); }
 	}
-
 }
 
 namespace UnityEngine.UI
@@ -61,7 +60,6 @@ namespace UnityEngine.UI
 		private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
 		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
-
 	}
 
 	[RequireComponent(typeof(RectTransform))]

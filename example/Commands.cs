@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// The example's commands, each one line: wait SECONDS, tap, press Type.Method [args],
+/// touch OBJECT, trigger OBJECT OTHER [exit], offline, online, show.
+/// </summary>
+public static class Commands
+{
+	static readonly Assembly s_game = typeof(LevelManager).Assembly;
+
+	public static string Execute(string line)
+	{
+		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		switch (words[0])
+		{
+			case "wait":
+				float seconds = float.Parse(words[1], CultureInfo.InvariantCulture);
+				EngineHost.Run(seconds);
+				return "waited " + seconds + " s";
+			case "tap":
+				Vector3 centre = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
+				EngineHost.MouseDown(centre);
+				EngineHost.Step();
+				EngineHost.MouseUp(centre);
+				EngineHost.Step();
+				return "tapped";
+			case "press":
+				return Press(words[1], words.Skip(2).ToArray());
+			case "touch":
+				Named(words[1]).First().SendMessage("OnMouseDown");
+				EngineHost.Step();
+				return "touched " + words[1];
+			case "trigger":
+				string message = words.Length > 3 && words[3] == "exit" ? "OnTriggerExit2D" : "OnTriggerEnter2D";
+				GameObject target = Named(words[1]).First();
+				int count = 0;
+				foreach (GameObject other in Named(words[2]).ToList())
+				{
+					target.SendMessage(message, other.GetComponent<Collider2D>());
+					count++;
+				}
+				EngineHost.Step();
+				return message + " of " + words[1] + " by " + count + " x " + words[2];
+			case "offline":
+				EngineHost.InternetReachability = NetworkReachability.NotReachable;
+				return "offline";
+			case "online":
+				EngineHost.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+				return "online";
+			case "show":
+				return Show();
+			default:
+				throw new ArgumentException("unknown command " + words[0]);
+		}
+	}
+
+	/// <summary>
+	/// Calls a button handler or animation event on the active object of that type.
+	/// </summary>
+	static string Press(string typeAndMethod, string[] args)
+	{
+		int dot = typeAndMethod.LastIndexOf('.');
+		string typeName = typeAndMethod.Substring(0, dot);
+		string methodName = typeAndMethod.Substring(dot + 1);
+		Type type = s_game.GetTypes().First(t => t.Name == typeName || t.FullName == typeName);
+		Component component = EngineHost.LiveObjects()
+			.Where(go => go.activeInHierarchy)
+			.Select(go => go.GetComponent(type))
+			.LastOrDefault(c => c != null);
+		if (component == null)
+		{
+			throw new ArgumentException("no active " + typeName);
+		}
+		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+			.First(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
+		ParameterInfo[] parameters = method.GetParameters();
+		object[] values = new object[parameters.Length];
+		for (int i = 0; i < parameters.Length; i++)
+		{
+			values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
+		}
+		method.Invoke(component, values);
+		EngineHost.Step();
+		return "pressed " + typeAndMethod;
+	}
+
+	static object Convert(string text, Type type)
+	{
+		if (type.IsEnum)
+		{
+			return Enum.Parse(type, text, true);
+		}
+		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+	}
+
+	static IEnumerable<GameObject> Named(string name)
+	{
+		List<GameObject> found = EngineHost.LiveObjects()
+			.Where(go => go.activeInHierarchy && (go.name == name || go.name == name + "(Clone)"))
+			.ToList();
+		if (found.Count == 0)
+		{
+			throw new ArgumentException("no active object named " + name);
+		}
+		return found;
+	}
+
+	/// <summary>
+	/// The active screens and popups with their visible texts, then the key game state.
+	/// </summary>
+	public static string Show()
+	{
+		StringBuilder text = new StringBuilder();
+		foreach (GameObject go in EngineHost.LiveObjects().Where(g => g.activeInHierarchy))
+		{
+			if (go.GetComponent<UI.Screen>() != null || go.GetComponent<Core.Utils.PopupBase>() != null)
+			{
+				text.AppendLine("[" + go.name + "]");
+				foreach (string visible in VisibleTexts(go))
+				{
+					text.AppendLine("  " + visible);
+				}
+			}
+		}
+		LevelManager levels = LevelManager.Instance;
+		text.Append("mode " + levels.GetGameMode() + ", level " + levels.GetCurrentLevelIndex());
+		if (levels.GetGameMode() != LevelManager.GameMode.NUM && levels.GetGameMode() != LevelManager.GameMode.MENU)
+		{
+			Cup cup = EngineHost.LiveObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Cup>()).LastOrDefault(c => c != null);
+			if (cup != null)
+			{
+				text.Append(", cup " + cup.Identifier + " holds " + cup.GetNumBallsInCup() + " balls");
+			}
+		}
+		return text.ToString();
+	}
+
+	static IEnumerable<string> VisibleTexts(GameObject root)
+	{
+		foreach (UnityEngine.UI.Text label in root.GetComponentsInChildren<UnityEngine.UI.Text>(false))
+		{
+			if (label.enabled && !string.IsNullOrEmpty(label.text))
+			{
+				yield return label.gameObject.name + ": " + label.text;
+			}
+		}
+		foreach (TMPro.TextMeshProUGUI label in root.GetComponentsInChildren<TMPro.TextMeshProUGUI>(false))
+		{
+			if (label.enabled && !string.IsNullOrEmpty(label.text))
+			{
+				yield return label.gameObject.name + ": " + label.text;
+			}
+		}
+	}
+}
