@@ -8,7 +8,8 @@ using UnityEngine;
 
 /// <summary>
 /// The example's commands, each one line: wait SECONDS, tap, press Type.Method [args],
-/// touch OBJECT, trigger OBJECT OTHER [exit], offline, online, show.
+/// touch OBJECT, trigger OBJECT OTHER [exit], offline, online, show. Press acts on the first active
+/// object of the type in hierarchy order, or the N-th with Type#N.Method.
 /// </summary>
 public static class Commands
 {
@@ -68,14 +69,21 @@ public static class Commands
 		int dot = typeAndMethod.LastIndexOf('.');
 		string typeName = typeAndMethod.Substring(0, dot);
 		string methodName = typeAndMethod.Substring(dot + 1);
+		int which = 1;
+		if (typeName.Contains('#'))
+		{
+			which = int.Parse(typeName.Substring(typeName.IndexOf('#') + 1));
+			typeName = typeName.Substring(0, typeName.IndexOf('#'));
+		}
 		Type type = s_game.GetTypes().First(t => t.Name == typeName || t.FullName == typeName);
 		Component component = EngineHost.LiveObjects()
-			.Where(go => go.activeInHierarchy)
-			.Select(go => go.GetComponent(type))
-			.LastOrDefault(c => c != null);
+			.Where(go => go.transform.parent == null && go.activeInHierarchy)
+			.SelectMany(go => go.GetComponentsInChildren<Component>(false).Where(c => type.IsInstanceOfType(c)))
+			.Skip(which - 1)
+			.FirstOrDefault();
 		if (component == null)
 		{
-			throw new ArgumentException("no active " + typeName);
+			throw new ArgumentException("no active " + typeName + " number " + which);
 		}
 		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 			.First(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);

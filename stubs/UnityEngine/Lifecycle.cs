@@ -580,6 +580,10 @@ namespace UnityEngine
 						continue;
 					}
 					GameObject placeholder = new GameObject(field.Name);
+					if (component.transform is RectTransform)
+					{
+						placeholder.AddComponent<RectTransform>();
+					}
 					placeholder.transform.SetParent(component.transform, false);
 					Object value = element == typeof(GameObject) ? placeholder : (Object)placeholder.AddComponent(element);
 					if (type.IsArray)
