@@ -7,9 +7,10 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// The example's commands, each one line: wait SECONDS, tap, press Type.Method [args],
-/// touch OBJECT, trigger OBJECT OTHER [exit], offline, online, show. Press acts on the first active
-/// object of the type in hierarchy order, or the N-th with Type#N.Method.
+/// The example's commands, each one line: wait SECONDS, tap, drag DY, press Type.Method [args],
+/// touch OBJECT, trigger OBJECT OTHER [exit|stay], offline, online, show. Press acts on the first active
+/// object of the type in hierarchy order, or the N-th with Type#N.Method; a static method is called as is.
+/// An argument is a number, a word, an enum value, x,y for a Vector2 or an object's name for a component.
 /// </summary>
 public static class Commands
 {
@@ -31,6 +32,27 @@ public static class Commands
 				EngineHost.MouseUp(centre);
 				EngineHost.Step();
 				return "tapped";
+			case "drag":
+				// The pointer pressed at the centre moves DY pixels up (down if negative) over ten
+				// frames and is let go; the screens under it get OnDrag each frame, as the event
+				// system sends it.
+				float dy = float.Parse(words[1], CultureInfo.InvariantCulture);
+				Vector3 point = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
+				EngineHost.MouseDown(point);
+				EngineHost.Step();
+				for (int i = 0; i < 10; i++)
+				{
+					point.y += dy / 10f;
+					EngineHost.MouseMove(point);
+					foreach (GameObject screen in EngineHost.LiveObjects().Where(g => g.activeInHierarchy && g.GetComponent<UI.Screen>() != null))
+					{
+						screen.SendMessage("OnDrag", null, SendMessageOptions.DontRequireReceiver);
+					}
+					EngineHost.Step();
+				}
+				EngineHost.MouseUp(point);
+				EngineHost.Step();
+				return "dragged " + dy;
 			case "press":
 				return Press(words[1], words.Skip(2).ToArray());
 			case "touch":
@@ -38,7 +60,7 @@ public static class Commands
 				EngineHost.Step();
 				return "touched " + words[1];
 			case "trigger":
-				string message = words.Length > 3 && words[3] == "exit" ? "OnTriggerExit2D" : "OnTriggerEnter2D";
+				string message = words.Length > 3 && words[3] == "exit" ? "OnTriggerExit2D" : words.Length > 3 && words[3] == "stay" ? "OnTriggerStay2D" : "OnTriggerEnter2D";
 				GameObject target = Named(words[1]).First();
 				int count = 0;
 				foreach (GameObject other in Named(words[2]).ToList())
@@ -76,17 +98,18 @@ public static class Commands
 			typeName = typeName.Substring(0, typeName.IndexOf('#'));
 		}
 		Type type = s_game.GetTypes().First(t => t.Name == typeName || t.FullName == typeName);
-		Component component = EngineHost.LiveObjects()
+		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+			.First(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
+		// A static method is the device or system reporting in (the back button, a permission answer).
+		Component component = method.IsStatic ? null : EngineHost.LiveObjects()
 			.Where(go => go.transform.parent == null && go.activeInHierarchy)
 			.SelectMany(go => go.GetComponentsInChildren<Component>(false).Where(c => type.IsInstanceOfType(c)))
 			.Skip(which - 1)
 			.FirstOrDefault();
-		if (component == null)
+		if (component == null && !method.IsStatic)
 		{
 			throw new ArgumentException("no active " + typeName + " number " + which);
 		}
-		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-			.First(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
 		ParameterInfo[] parameters = method.GetParameters();
 		object[] values = new object[parameters.Length];
 		for (int i = 0; i < parameters.Length; i++)
@@ -103,6 +126,15 @@ public static class Commands
 		if (type.IsEnum)
 		{
 			return Enum.Parse(type, text, true);
+		}
+		if (typeof(Component).IsAssignableFrom(type))
+		{
+			return Named(text).First().GetComponent(type);
+		}
+		if (type == typeof(Vector2))
+		{
+			string[] xy = text.Split(',');
+			return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
 		}
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
@@ -145,6 +177,7 @@ public static class Commands
 			{
 				text.Append(", cup " + cup.Identifier + " holds " + cup.GetNumBallsInCup() + " balls");
 			}
+			text.Append(", " + EngineHost.LiveObjects().Count(g => g.activeInHierarchy && g.GetComponent<Shape>() != null) + " shapes");
 		}
 		return text.ToString();
 	}

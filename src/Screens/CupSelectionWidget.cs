@@ -24,6 +24,7 @@ public class CupSelectionWidget : BaseBehaviour
     private bool m_isAR;
     private bool m_isEndless;
     private IDelegate m_delegate;
+    private bool m_refreshPending;
 
     public void Initialise(bool isAR, bool isEndless, IDelegate cupDelegate)
     {
@@ -52,13 +53,21 @@ public class CupSelectionWidget : BaseBehaviour
     }
 
     /// <summary>
-    /// Shown again (back from the customise screen), it shows the cup chosen meanwhile.
+    /// Shown again (back from the customise screen), it shows the cup chosen meanwhile, on the next
+    /// frame, once the screen beneath has taken it.
     /// </summary>
     protected override void OnEnable()
     {
         base.OnEnable();
-        if (m_cups != null)
+        m_refreshPending = m_cups != null;
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+        if (m_refreshPending)
         {
+            m_refreshPending = false;
             CupPurchased();
         }
     }

@@ -47,12 +47,13 @@ public class CustomiseScreen : UI.Screen
     }
 
     /// <summary>
-    /// The screen beneath takes the new items before it is shown again.
+    /// The screen beneath is shown again, then takes the new items (what it builds for them must
+    /// be awake).
     /// </summary>
     public void OnBackPressed()
     {
-        m_onReturn();
         MonoSingleton<ScreenManager>.Instance.PopScreen();
+        m_onReturn();
     }
 
     void ShowEquippedItem(int categoryIndex)

@@ -62,6 +62,12 @@ namespace UnityEngine
 			}
 		}
 
+		// The pointer moves at once, pressed or not.
+		internal static void Move(Vector3 position)
+		{
+			s_position = s_pendingPosition = position;
+		}
+
 		internal static void BeginFrame()
 		{
 			if (s_pendingDown || s_pendingUp)

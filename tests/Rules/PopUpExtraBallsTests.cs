@@ -28,17 +28,20 @@ public class PopUpExtraBallsTests : RulesTest
         SaveDataManager.SetInt("extra_balls_level_played_", LEVEL.ToString(), plays);
     }
 
-    [Fact]
-    public void ShowsOnTheFirstDueAttemptThenEveryXAttempts()
+    [Theory]
+    [InlineData(2, 3, "FFTFFTFFTFFTF")]
+    // A repeat also needs more plays past the first show than the first show took.
+    [InlineData(3, 2, "FFFTFFFTFTFTF")]
+    public void ShowsOnTheFirstDueAttemptThenEveryXAttempts(int attempts, int every, string expected)
     {
-        PopUpExtraBalls popUp = BuildPopUp(true, false, 2, 3);
+        PopUpExtraBalls popUp = BuildPopUp(true, false, attempts, every);
         string shown = string.Empty;
         for (int plays = 0; plays <= 12; plays++)
         {
             SetPlays(plays);
             shown += popUp.TryShowPopUp(LEVEL, null, null) ? "T" : "F";
         }
-        Assert.Equal("FFTFFTFFTFFTF", shown);
+        Assert.Equal(expected, shown);
     }
 
     [Theory]

@@ -9,16 +9,20 @@ using UnityEngine;
 /// Each rules test starts from a fresh engine, empty save data, an empty server store and the
 /// default game settings (the settings manager and the server connection outlive a reset).
 /// </summary>
-public abstract class RulesTest
+public abstract class RulesTest : IDisposable
 {
     protected RulesTest()
     {
         EngineHost.Reset();
-        EngineHost.Log = message => { };
         LocalGameServer.StorePath = Path.Combine(Path.GetTempPath(), "rules-store-" + Guid.NewGuid().ToString("N") + ".json");
         // Kept in a static like the other managers; a new one reads the (now empty) save data.
         typeof(SpillzSaveManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         ApplySettings("{}");
+    }
+
+    public void Dispose()
+    {
+        File.Delete(LocalGameServer.StorePath);
     }
 
     /// <summary>

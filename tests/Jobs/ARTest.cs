@@ -1,0 +1,32 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 13: the AR button waits for the camera permission, lists the AR challenges, and the AR
+/// level starts once the device has found a surface and the platform is placed on it.
+/// </summary>
+public class ARTest : JobTest
+{
+    [Fact]
+    public void AnARChallengeStartsOnThePlacedPlatform()
+    {
+        PastTutorial();
+        Run("press StartScreen.OnARPressed", "wait 1");
+        Assert.DoesNotContain("AR challenges", Commands.Show());
+
+        Run("press DeviceCamera.OnCameraAuthorised true", "wait 1");
+        Assert.Contains("m_title: AR challenges", Commands.Show());
+
+        Run("press LevelCell.OnPress", "wait 2");
+        Assert.Contains("mode AR, level 0, cup ar_regular", Commands.Show());
+        Assert.DoesNotContain("Stars needed", Commands.Show());
+
+        Run("press UnityARHitTestExample.SurfaceFound", "press UnityARHitTestExample.TapSurface", "wait 1");
+        Assert.Contains("m_title: Stars needed", Commands.Show());
+
+        Run("press StarRequirementPopup.OnPlayPressed", "wait 1", "touch Shape1", "trigger Finish Cup_ar_regular", "wait 4");
+        Assert.Contains("Level complete!", Commands.Show());
+        Assert.Equal(3, ChallengesDataManager.Instance.GetLevelStars(LevelManager.AR_DEFAULT_CUP, 0));
+        Assert.True(EngineHost.Exceptions.Count == 0, string.Join("\n", EngineHost.Exceptions));
+    }
+}

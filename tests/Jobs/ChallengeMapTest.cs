@@ -1,0 +1,38 @@
+using Core.Utils;
+using UnityEngine;
+using Xunit;
+
+public class ChallengeMapTest : JobTest
+{
+    [Fact]
+    public void ZonesScrollCellsLockCupsChangeAndAFreePrizeComes()
+    {
+        PastTutorial();
+        Run("press StartScreen.OnChallengesPressed", "wait 1");
+        Assert.Contains("m_cupName: regular\n  m_uiZoneName: Zone 1\n  m_uiStarsOwned: 0\n  m_uiStarsTotal: / 60", Show());
+
+        // The top zone's cells come first: cell 21 is level 1, open; cell 22 is level 2, locked.
+        Run("press LevelCell#22.OnPress");
+        Assert.Contains("[ChallengeMapScreen(Clone)]", Show());
+
+        Run("drag -1500", "wait 3");
+        Assert.Contains("m_uiZoneName: Zone 2", Show());
+        Run("drag 1500", "wait 3");
+        Assert.Contains("m_uiZoneName: Zone 1", Show());
+
+        Run("press ChallengeMapScreen.OnFooterPreseed", "wait 1", "press CustomiseScreen.OnNextItemPressed cup");
+        Assert.Contains("[CustomiseScreen(Clone)]\n  Cup: beginner", Show());
+        Run("press CustomiseScreen.OnBackPressed", "wait 1");
+        Assert.Contains("m_cupName: beginner", Show());
+
+        // A level done for the first time counts towards the free prize (3 in the settings).
+        SaveDataManager.SetInt("number_of_levels_since_free_prize_shown", 2);
+        Run("press LevelCell#21.OnPress", "wait 1");
+        Assert.Contains("mode CHALLENGE, level 0, cup beginner holds 30 balls", Show());
+        Run("press StarRequirementPopup.OnPlayPressed", "wait 3", "trigger Finish Cup_beginner", "wait 5.5", "press GameplayScreen.OnGameOverQuitPressed", "wait 1");
+        Assert.Contains("m_uiStarsOwned: 3", Show());
+        Assert.Contains("Title: Free prize", Show());
+        Assert.False(Active<MapChunk>().GetComponentsInChildren<LevelCell>()[1].GetLocked());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 9: after a failed attempt the retry offers the helper cup (or extra balls) for a video.
+/// </summary>
+public class ExtraBallsTest : JobTest
+{
+    [Fact]
+    public void TheRetryAfterAFailOffersTheHelperCupForAVideo()
+    {
+        PastTutorial();
+        // Only the helper cup offer, so the test does not depend on the random pick between the two.
+        SpillzGameSettingsManager.Instance.GetGameSettings().popUpExtraBallsSettings.extraBalls = false;
+        Run(Plays.OpenMap);
+        Run(Plays.Level1);
+        Assert.DoesNotContain("bumper cup", Commands.Show());
+
+        Run(Plays.Lose);
+        Run("press GameplayScreen.OnGameOverRetryPressed", "wait 1");
+        Assert.Contains("m_helperCupTitle: Bumper cup", Commands.Show());
+
+        Run("press PopUpExtraBalls.OnHelperCupPressed", "wait 1");
+        string shown = Commands.Show();
+        Assert.DoesNotContain("Bumper cup", shown);
+        Assert.Contains("cup helper holds 30 balls", shown);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+}
+
+/// <summary>
+/// The example's command lines for a challenge play, shared by the job tests.
+/// </summary>
+static class Plays
+{
+    public static readonly string[] OpenMap = { "press StartScreen.OnChallengesPressed", "wait 1" };
+    // The first cell of the first zone (the map lists the next zone's 20 cells above it).
+    public static readonly string[] Level1 = { "press LevelCell#21.OnPress", "wait 2", "press StarRequirementPopup.OnPlayPressed", "wait 1" };
+    // The cup reaches the finish full, the balls are counted after 3 s and the end panel animates.
+    public static readonly string[] Win = { "touch Shape1", "trigger Finish Cup_regular", "wait 6" };
+    // Every ball leaves the cup before it reaches the finish.
+    public static readonly string[] Lose = { "touch Shape1", "trigger Cup_regular Ball exit", "trigger Finish Cup_regular", "wait 6" };
+    // From the end panel of a win (share moment popup, level-up) back to the map.
+    public static readonly string[] QuitAfterWin = { "press PopupShareMomentSpillz.OnClosePressed", "press XPBar.OnLevelUpClosed", "press GameplayScreen.OnGameOverQuitPressed", "wait 1" };
+}

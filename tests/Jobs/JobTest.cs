@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using KangaServer;
+using UnityEngine;
+
+/// <summary>
+/// Each job test starts the example's scene on a fresh data folder, as a first run of the game.
+/// Restart() starts it again on the same folder, as a new run of the program would.
+/// </summary>
+public abstract class JobTest
+{
+    protected readonly string m_dataFolder = Path.Combine(Path.GetTempPath(), "jobs-" + Guid.NewGuid().ToString("N"));
+
+    /// <summary>
+    /// What the game logged: analytics events, ads, opened URLs, Android calls, haptics.
+    /// </summary>
+    protected readonly List<string> m_log = new List<string>();
+
+    protected JobTest()
+    {
+        EngineHost.Log = m_log.Add;
+        Restart();
+    }
+
+    /// <summary>
+    /// Builds the scene on the data folder and lets the boot run. The managers the game keeps in
+    /// statics start afresh, as in a new process: the save data and the server connection are read
+    /// again and the settings are the defaults until the download.
+    /// </summary>
+    protected void Restart()
+    {
+        typeof(SpillzSaveManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(SpillzServer).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        FtueLevel.SetFailedFirstAttempt(false);
+        Scene.Build(m_dataFolder);
+        SpillzGameSettingsManager settings = SpillzGameSettingsManager.Instance;
+        S3Manager.SendReceivedGameSettingsEvent("{}");
+        EngineHost.Run(0.5f);
+    }
+
+    /// <summary>
+    /// Runs the example's commands in order and returns what the last one printed.
+    /// </summary>
+    protected static string Run(params string[] lines)
+    {
+        string result = null;
+        foreach (string line in lines)
+        {
+            result = Commands.Execute(line);
+        }
+        return result;
+    }
+
+    protected static string Show()
+    {
+        return Commands.Show();
+    }
+
+    /// <summary>
+    /// The first active object with the component, as the example's press finds it.
+    /// </summary>
+    protected static T Active<T>() where T : Component
+    {
+        return EngineHost.LiveObjects().Where(go => go.activeInHierarchy).Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+    }
+
+    /// <summary>
+    /// Plays the tutorial through on a first run and restarts: a tap then shows the start screen.
+    /// </summary>
+    protected void PastTutorial()
+    {
+        Run("tap", "wait 1", "touch Shape1", "touch Shape2", "trigger Finish Cup_regular", "wait 6");
+        Restart();
+        Run("tap", "wait 1");
+    }
+
+    /// <summary>
+    /// From the challenge map: plays the level of the cell with all balls kept and returns to the
+    /// map.
+    /// </summary>
+    protected static void PlayLevel(int cell)
+    {
+        Run("press LevelCell#" + cell + ".OnPress", "wait 0.6", "press StarRequirementPopup.OnPlayPressed", "wait 3",
+            "trigger Finish Cup_regular", "wait 5.5", "press XPBar.OnLevelUpClosed", "press GameplayScreen.OnGameOverQuitPressed", "wait 1");
+    }
+}

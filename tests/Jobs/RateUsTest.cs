@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 11: the fifth completed challenge asks for a rating (the rate-app rule); the map shows the
+/// popup; a low rating leads to the feedback e-mail and stops the asking.
+/// </summary>
+public class RateUsTest : JobTest
+{
+    [Fact]
+    public void TheFifthWinAsksForARatingAndALowOneLeadsToFeedback()
+    {
+        PastTutorial();
+        PlayerPrefs.SetInt(GameplayScreen.CHALLENGES_BEATEN_KEY, 4);
+        Run(Plays.OpenMap);
+        Run(Plays.Level1);
+        Run(Plays.Win);
+        Run(Plays.QuitAfterWin);
+        Assert.Contains("[RateUsPopUp(Clone)]", Commands.Show());
+
+        List<string> log = new List<string>();
+        EngineHost.Log = log.Add;
+        Run("press RateUsPopUpSpillz.OnStarPressed 2", "wait 2");
+        Assert.Contains("m_title: Thank you!", Commands.Show());
+
+        Run("press RateUsPopUpSpillz.OnConfirmPressed", "wait 1");
+        Assert.Contains(log, line => line.StartsWith("OpenURL mailto:"));
+        Assert.DoesNotContain("RateUsPopUp", Commands.Show());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+}

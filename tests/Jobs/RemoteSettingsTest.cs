@@ -1,0 +1,32 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 14: the settings JSON is downloaded from the settings host, mapped onto SpillzGameSettings
+/// and applied: a changed value on the host shows in the next play.
+/// </summary>
+public class RemoteSettingsTest : JobTest
+{
+    [Fact]
+    public void TheDownloadedSettingsShowInPlay()
+    {
+        PastTutorial();
+        // The shipped settings say 20 (the built-in default is 30).
+        Assert.Equal(20, SpillzGameSettingsManager.Instance.GetGameSettings().gamePlaySettings.minBallsEndless);
+
+        string host = Path.Combine(m_dataFolder, "host");
+        string file = Path.Combine("Spillz", "SpillzConfig-" + S3Manager.GetApplicationVersion() + ".json");
+        Directory.CreateDirectory(Path.Combine(host, "Spillz"));
+        string json = File.ReadAllText(Path.Combine(Scene.RepositoryFolder(), "stubs", "SettingsHost", file));
+        File.WriteAllText(Path.Combine(host, file), json.Replace("\"minBallsEndless\": 20", "\"minBallsEndless\": 12"));
+        EngineHost.MapHost("settings.example", host);
+        S3Manager.Instance.RequestGameSettings();
+        Run("wait 0.5");
+
+        Run(Plays.OpenMap);
+        Run(Plays.Level1);
+        Assert.Contains("m_dontDropTextFirstLine: Don't drop below 12 balls", Commands.Show());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+}
