@@ -187,7 +187,6 @@ public class EndlessOverWidget : BaseBehaviour
                 }
             }
         }
-        ResetXPToGive();
     }
 
     //Check the game settings if your random number is less than the max chance.

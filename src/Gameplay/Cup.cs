@@ -10,6 +10,7 @@ using UnityEngine;
 public class Cup : BaseBehaviour
 {
     private const string CUP_THEME_CATEGORY = "cup";
+    private const string AR_CUP_THEME_CATEGORY = "ar_cup";
 
     /// <summary>
     /// Low gravity scales the pull on the balls by this factor.
@@ -95,11 +96,13 @@ public class Cup : BaseBehaviour
     }
 
     /// <summary>
-    /// The inventory item of this cup, found by its identifier among the cup items.
+    /// The inventory item of this cup, found by its identifier among the cup and AR cup items.
     /// </summary>
     public SpillzInventoryItemAccessor GetDetails()
     {
         List<InventoryItemAccessor> items = MonoSingleton<InventoryItemThemeManager>.Instance.GetAllAccessorsOfCategory(CUP_THEME_CATEGORY);
+        // The AR cup is listed apart, so that it is not one of the cups to choose from.
+        items.AddRange(MonoSingleton<InventoryItemThemeManager>.Instance.GetAllAccessorsOfCategory(AR_CUP_THEME_CATEGORY));
 
         for (int i = 0; i < items.Count; i++)
         {

@@ -1,4 +1,6 @@
 using System;
+using Core.Utils;
+using UI;
 using UnityEngine;
 
 // Stand-in for the social sign-in SDK: there is no sign-in service here, so the player is signed
@@ -31,6 +33,8 @@ public static class FacebookAuth
         }
         if (!silent)
         {
+            // The spinner shows while the sign-in is asked for; onFail is where the game hides it.
+            MonoSingleton<FullScreenLoading>.Instance.RequestSent();
             EngineHost.Log("[SignIn] sign-in requested: no sign-in service");
         }
         onFail();

@@ -1,5 +1,7 @@
+using System.Linq;
 using Core.Utils;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class ChallengeMapTest : JobTest
@@ -12,6 +14,8 @@ public class ChallengeMapTest : JobTest
         Assert.Contains("m_cupName: regular\n  m_uiZoneName: Zone 1\n  m_uiStarsOwned: 0\n  m_uiStarsTotal: / 60", Show());
 
         // The top zone's cells come first: cell 21 is level 1, open; cell 22 is level 2, locked.
+        Assert.False(Cell(1).GetLocked());
+        Assert.True(Cell(2).GetLocked());
         Run("press LevelCell#22.OnPress");
         Assert.Contains("[ChallengeMapScreen(Clone)]", Show());
 
@@ -32,7 +36,13 @@ public class ChallengeMapTest : JobTest
         Run("press StarRequirementPopup.OnPlayPressed", "wait 3", "trigger Finish Cup_beginner", "wait 5.5", "press GameplayScreen.OnGameOverQuitPressed", "wait 1");
         Assert.Contains("m_uiStarsOwned: 3", Show());
         Assert.Contains("Title: Free prize", Show());
-        Assert.False(Active<MapChunk>().GetComponentsInChildren<LevelCell>()[1].GetLocked());
+        Assert.False(Cell(2).GetLocked());
         Assert.Empty(EngineHost.Exceptions);
+    }
+
+    static LevelCell Cell(int number)
+    {
+        return EngineHost.LiveObjects().Select(go => go.GetComponent<LevelCell>())
+            .First(cell => cell != null && cell.gameObject.activeInHierarchy && cell.transform.Find("m_number").GetComponent<Text>().text == number.ToString());
     }
 }

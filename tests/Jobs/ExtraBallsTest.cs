@@ -13,7 +13,7 @@ public class ExtraBallsTest : JobTest
         // Only the helper cup offer, so the test does not depend on the random pick between the two.
         SpillzGameSettingsManager.Instance.GetGameSettings().popUpExtraBallsSettings.extraBalls = false;
         Run(Plays.OpenMap);
-        Run(Plays.Level1);
+        StartLevel(21);
         Assert.DoesNotContain("bumper cup", Commands.Show());
 
         Run(Plays.Lose);
@@ -34,9 +34,7 @@ public class ExtraBallsTest : JobTest
 static class Plays
 {
     public static readonly string[] OpenMap = { "press StartScreen.OnChallengesPressed", "wait 1" };
-    // The first cell of the first zone (the map lists the next zone's 20 cells above it).
-    public static readonly string[] Level1 = { "press LevelCell#21.OnPress", "wait 2", "press StarRequirementPopup.OnPlayPressed", "wait 1" };
-    // The cup reaches the finish full, the balls are counted after 3 s and the end panel animates.
+    // In level 1 (StartLevel(21)): the cup reaches the finish full, the balls are counted after 3 s and the end panel animates.
     public static readonly string[] Win = { "touch Shape1", "trigger Finish Cup_regular", "wait 6" };
     // Every ball leaves the cup before it reaches the finish.
     public static readonly string[] Lose = { "touch Shape1", "trigger Cup_regular Ball exit", "trigger Finish Cup_regular", "wait 6" };

@@ -83,7 +83,23 @@ public abstract class JobTest
     /// </summary>
     protected static void PlayLevel(int cell)
     {
-        Run("press LevelCell#" + cell + ".OnPress", "wait 0.6", "press StarRequirementPopup.OnPlayPressed", "wait 3",
-            "trigger Finish Cup_regular", "wait 5.5", "press XPBar.OnLevelUpClosed", "press GameplayScreen.OnGameOverQuitPressed", "wait 1");
+        StartLevel(cell);
+        FinishLevel();
+    }
+
+    /// <summary>
+    /// Opens the level of the map cell and plays once the camera is at the cup.
+    /// </summary>
+    protected static void StartLevel(int cell)
+    {
+        Run("press LevelCell#" + cell + ".OnPress", "wait 0.6", "press StarRequirementPopup.OnPlayPressed", "wait 3");
+    }
+
+    /// <summary>
+    /// The cup reaches the finish; once the stars are shown, back to the map.
+    /// </summary>
+    protected static void FinishLevel()
+    {
+        Run("trigger Finish Cup_regular", "wait 5.5", "press XPBar.OnLevelUpClosed", "press GameplayScreen.OnGameOverQuitPressed", "wait 1");
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -14,18 +13,16 @@ public class RateUsTest : JobTest
         PastTutorial();
         PlayerPrefs.SetInt(GameplayScreen.CHALLENGES_BEATEN_KEY, 4);
         Run(Plays.OpenMap);
-        Run(Plays.Level1);
+        StartLevel(21);
         Run(Plays.Win);
         Run(Plays.QuitAfterWin);
         Assert.Contains("[RateUsPopUp(Clone)]", Commands.Show());
 
-        List<string> log = new List<string>();
-        EngineHost.Log = log.Add;
         Run("press RateUsPopUpSpillz.OnStarPressed 2", "wait 2");
         Assert.Contains("m_title: Thank you!", Commands.Show());
 
         Run("press RateUsPopUpSpillz.OnConfirmPressed", "wait 1");
-        Assert.Contains(log, line => line.StartsWith("OpenURL mailto:"));
+        Assert.Contains(m_log, line => line.StartsWith("OpenURL mailto:"));
         Assert.DoesNotContain("RateUsPopUp", Commands.Show());
         Assert.Empty(EngineHost.Exceptions);
     }

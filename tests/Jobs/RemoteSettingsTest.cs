@@ -24,9 +24,9 @@ public class RemoteSettingsTest : JobTest
         S3Manager.Instance.RequestGameSettings();
         Run("wait 0.5");
 
-        Run(Plays.OpenMap);
-        Run(Plays.Level1);
-        Assert.Contains("m_dontDropTextFirstLine: Don't drop below 12 balls", Commands.Show());
+        // The endless play tells the player the least number of balls to keep.
+        Run("press StartScreen.OnEndlessModePressed", "wait 1", "press EndlessCupSelectionScreen.OnPlayPressed", "wait 1");
+        Assert.Contains("m_dontDropTextFirstLine: Don't drop below 12 balls", Show());
         Assert.Empty(EngineHost.Exceptions);
     }
 }

@@ -13,7 +13,7 @@ public class SkipLevelTest : JobTest
     {
         PastTutorial();
         Run(Plays.OpenMap);
-        Run(Plays.Level1);
+        StartLevel(21);
         for (int fail = 0; fail < 3; fail++)
         {
             Assert.False(SkipButton().activeSelf);

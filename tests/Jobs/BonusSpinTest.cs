@@ -1,0 +1,43 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 8: the second endless play (numEndlessPlaysBeforeFirstBonusSpin is 1) offers a bonus spin
+/// for a video; the spin picks one of the settings' powerUpInfos and applies it: the lid closes the
+/// cup and opens again once its time, counted from the first popped shape, has run out.
+/// </summary>
+public class BonusSpinTest : JobTest
+{
+    [Fact]
+    public void TheSecondEndlessPlayOffersASpinThatAppliesAPowerUp()
+    {
+        PastTutorial();
+        // Only the lid (10 s), so the test does not depend on the random pick.
+        SpillzServerObjects.SpillzGameSettings settings = SpillzGameSettingsManager.Instance.GetGameSettings();
+        settings.powerUpInfos = Array.FindAll(settings.powerUpInfos, info => info.name == "lid");
+
+        Run("press StartScreen.OnEndlessModePressed", "wait 1", "press EndlessCupSelectionScreen.OnPlayPressed", "wait 1");
+        Assert.DoesNotContain("to spin", Show());
+        // Game over, no continue, and the second tap of retry (the first cuts the animation short).
+        Run("trigger Cup_regular Ball exit", "wait 8", "press GameplayScreen.OnNoThanksPressed", "wait 2",
+            "press GameplayScreen.OnGameOverRetryPressed", "press GameplayScreen.OnGameOverRetryPressed", "wait 1");
+        Assert.Contains("m_label: Watch a video to spin", Show());
+
+        Run("press GameplayScreen.OnBonusSpinPressed", "wait 2.5");
+        Assert.Contains("m_result: A lid keeps the balls in the cup", Show());
+        Assert.True(Lid().activeSelf);
+
+        Run("touch ThemeShape", "wait 5");
+        Assert.Contains("m_timeText: 5", Show());
+        Run("wait 5.5");
+        Assert.False(Lid().activeSelf);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    static GameObject Lid()
+    {
+        return EngineHost.LiveObjects().Single(go => go.name == "Lid" && go.transform.parent.GetComponent<Cup>().isActiveAndEnabled);
+    }
+}
