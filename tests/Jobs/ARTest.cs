@@ -27,6 +27,6 @@ public class ARTest : JobTest
         Run("press StarRequirementPopup.OnPlayPressed", "wait 1", "touch Shape1", "trigger Finish Cup_ar_regular", "wait 4");
         Assert.Contains("Level complete!", Commands.Show());
         Assert.Equal(3, ChallengesDataManager.Instance.GetLevelStars(LevelManager.AR_DEFAULT_CUP, 0));
-        Assert.True(EngineHost.Exceptions.Count == 0, string.Join("\n", EngineHost.Exceptions));
+        Assert.Empty(EngineHost.Exceptions);
     }
 }

@@ -23,6 +23,8 @@ public abstract class RulesTest : IDisposable
     public void Dispose()
     {
         File.Delete(LocalGameServer.StorePath);
+        // Some tests seed the random numbers; later tests get unseeded ones again.
+        UnityEngine.Random.InitState(Guid.NewGuid().GetHashCode());
     }
 
     /// <summary>
