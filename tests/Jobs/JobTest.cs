@@ -35,6 +35,8 @@ public abstract class JobTest
         typeof(SpillzSaveManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(SpillzServer).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         FtueLevel.SetFailedFirstAttempt(false);
+        // The same random sequence each run, so a job's outcome does not depend on the tests before.
+        UnityEngine.Random.InitState(7);
         Scene.Build(m_dataFolder);
         SpillzGameSettingsManager settings = SpillzGameSettingsManager.Instance;
         S3Manager.SendReceivedGameSettingsEvent("{}");
