@@ -1527,7 +1527,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
     /// <summary>
     /// Analytics are sent before the retry resets the ball count and continue flags they report.
     /// The level's stars are set to 0 before the interstitial, which has OnRetryPressed as its
-    /// callback.
+    /// callback; without an interstitial the retry runs at once.
     /// </summary>
     public void OnPauseRetryPressed(bool quickRestart)
     {
@@ -1548,6 +1548,10 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         if (AdsManager.Instance.TryToShowInterstitial(quickRestart ? "interstitial_quick_restart" : "interstitial_pause_retry", OnRetryPressed))
         {
             InterstitialStartedShow();
+        }
+        else
+        {
+            OnRetryPressed();
         }
     }
 

@@ -19,7 +19,8 @@ public class ChallengeLevelTest : JobTest
 
         Run("press GameplayScreen.OnPausePressed");
         Assert.Contains("m_pauseLevelText: Level 1", Show());
-        Run("press GameplayScreen.OnPauseClose");
+        Run("press GameplayScreen.OnPauseRetryPressed false", "wait 1");
+        Assert.Contains("mode CHALLENGE, level 0, cup regular holds 30 balls, 3 shapes", Show());
 
         // All balls lost: no star; retry.
         Run("trigger Cup_regular Ball exit", "trigger Finish Cup_regular", "wait 3.5");

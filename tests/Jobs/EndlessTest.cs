@@ -29,6 +29,8 @@ public class EndlessTest : JobTest
         Run("trigger Cup_beginner Ball exit", "wait 4", "press EndlessOverWidget.AnimEventGiveXP");
         Assert.Contains("m_score: 14\n  m_bestScore: 22", Show());
         Assert.Equal(xp + 7, SaveDataManager.GetInt("xp_total", 0));
+        Run("press EndlessOverWidget.OnDoubleXPPressed", "wait 0.5");
+        Assert.Equal(xp + 14, SaveDataManager.GetInt("xp_total", 0));
         Run("press GameplayScreen.OnGameOverQuitPressed", "wait 1");
         Assert.Contains("HighScore: 22", Show());
 
