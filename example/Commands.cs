@@ -26,7 +26,7 @@ public static class Commands
 				EngineHost.Run(seconds);
 				return "waited " + seconds + " s";
 			case "tap":
-				Vector3 centre = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
+				Vector3 centre = ScreenCentre();
 				EngineHost.MouseDown(centre);
 				EngineHost.Step();
 				EngineHost.MouseUp(centre);
@@ -37,7 +37,7 @@ public static class Commands
 				// frames and is let go; the screens under it get OnDrag each frame, as the event
 				// system sends it.
 				float dy = float.Parse(words[1], CultureInfo.InvariantCulture);
-				Vector3 point = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
+				Vector3 point = ScreenCentre();
 				EngineHost.MouseDown(point);
 				EngineHost.Step();
 				for (int i = 0; i < 10; i++)
@@ -81,6 +81,11 @@ public static class Commands
 			default:
 				throw new ArgumentException("unknown command " + words[0]);
 		}
+	}
+
+	static Vector3 ScreenCentre()
+	{
+		return new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
 	}
 
 	/// <summary>
