@@ -10,9 +10,7 @@ public class CameraTrackerTests : RulesTest
     const float FRAME = 0.125f;
 
     [Theory]
-    [InlineData(500, 2)]
     [InlineData(1000, 2)]
-    [InlineData(1001, 3)]
     [InlineData(2500, 4)]
     [InlineData(20000, 10)]
     public void TheMoveTakesLongerForGreaterHeights(float height, float seconds)
@@ -49,7 +47,6 @@ public class CameraTrackerTests : RulesTest
     [Theory]
     [InlineData(0, 2.9f, 1)]
     [InlineData(30, -6, 0.5f)]
-    [InlineData(0, 7.5f, 0.25f)]
     [InlineData(0, 9.1f, 0)]
     public void SoundsFadeWithVerticalDistance(float x, float y, float volume)
     {

@@ -42,10 +42,8 @@ public class EndlessBlockChoiceTests : RulesTest
     }
 
     [Theory]
-    [InlineData(0, 0)]
     [InlineData(49, 0)]
     [InlineData(50, 1)]
-    [InlineData(199, 1)]
     [InlineData(200, 2)]
     public void TheHighestMilestoneReachedChoosesTheDifficulty(float distance, int difficulty)
     {

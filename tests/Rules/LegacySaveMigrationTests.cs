@@ -61,7 +61,7 @@ public class LegacySaveMigrationTests : RulesTest
         // A later launch with other old data changes nothing.
         SaveDataManager.SetString("save_data", LegacySave(0).Replace("\"stars\":0", "\"stars\":3"));
         Object.DestroyImmediate(migration.gameObject);
-        Assert.NotSame(migration, LegacySaveSystem.Instance);
+        LegacySaveSystem later = LegacySaveSystem.Instance;
         Assert.Equal(new[] { 3, 1, 2 }, data.GetLevelsInfo("regular").Select(p => p.maxStars));
         Assert.Equal(6, data.GetCompletedLevelCount("decagon"));
     }

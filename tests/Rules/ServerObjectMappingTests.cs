@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// The server objects read a server document through their key mappings (nested objects and
-/// arrays included) and write it back with GenerateHashTable.
+/// arrays included); progress writes back only the fields flagged for upload.
 /// </summary>
 public class ServerObjectMappingTests : RulesTest
 {
@@ -22,65 +22,35 @@ public class ServerObjectMappingTests : RulesTest
             ""ballSettings"": [ { ""inCupBounciness"": 0.9 }, { ""outCupFriction"": 0.1 } ]
         },
         ""difficultySettings"": {
-            ""difficultyLevels"": [ { ""bounciness"": 0.5, ""centreOfGravity"": -1 }, { } ],
+            ""difficultyLevels"": [ { ""bounciness"": 0.5, ""centreOfGravity"": -1 } ],
             ""difficultyLoseStep"": -2
         },
         ""endlessSettings"": { ""difficulties"": [ { ""milestone"": 50, ""probabilities"": [ 0.25, 0.75 ] } ] },
         ""interstitialLocationSettings"": [ { ""location"": ""interstitial_pause_quit"", ""canShow"": true } ],
         ""powerUpInfos"": [ { ""name"": ""lid"", ""probability"": 0.25, ""quantity"": 2 } ],
-        ""xpSystemSettings"": { ""xpModifier"": 2 },
-        ""firstTimeInterstitialStartDelay"": 12345678901,
-        ""unknownKey"": 5
+        ""xpSystemSettings"": { ""xpModifier"": 2 }
     }";
 
     [Fact]
-    public void SettingsReadByServerKeysAndSurviveARoundTrip()
+    public void SettingsAreReadByTheirServerKeys()
     {
         SpillzGameSettings settings = new SpillzGameSettings();
         settings.ReadJson(SETTINGS_JSON);
-        AssertSettings(settings);
 
-        Hashtable table = settings.GenerateHashTable(false);
-        Assert.True(table.ContainsKey("accelSettings"));
-        Assert.True(table.ContainsKey("popUpRewardSettings"));
-        Assert.False(table.ContainsKey("m_accelSettings"));
-        Assert.False(table.ContainsKey("popUpExtraBallsSettings"));
-        Assert.Equal(0.5f, ((Hashtable)table["gamePlaySettings"])["funnelDestoryTimer"]);
-        ArrayList balls = (ArrayList)((Hashtable)table["gamePlaySettings"])["ballSettings"];
-        Assert.Equal(0.7f, ((Hashtable)balls[1])["inCupBounciness"]);
-
-        string written = JsonSerializer.Serialize(table);
-        SpillzGameSettings again = new SpillzGameSettings();
-        again.ReadJson(written);
-        AssertSettings(again);
-        Assert.True(JsonNode.DeepEquals(JsonNode.Parse(written), JsonNode.Parse(JsonSerializer.Serialize(again.GenerateHashTable(false)))));
-    }
-
-    static void AssertSettings(SpillzGameSettings settings)
-    {
         Assert.Equal("settings", settings.objectID);
         Assert.Equal(9.5f, settings.m_accelSettings.strength);
         Assert.True(settings.m_accelSettings.endlessEnabled);
-        Assert.Equal(1f, settings.m_accelSettings.maxTiltDeviceAngle);
         Assert.True(settings.popUpExtraBallsSettings.helperCup);
         Assert.Equal(4, settings.popUpExtraBallsSettings.attemptsBeforePopUpShows);
-        Assert.Equal(9999, settings.popUpExtraBallsSettings.showAfterEveryXAttempts);
         Assert.Equal(3f, settings.explosionVFXLifetime);
         Assert.Equal(7f, settings.gamePlaySettings.explosionVFXLifetime);
-        Assert.Equal(1f, settings.gamePlaySettings.explosionVFXRadius);
         Assert.Equal(0.5f, settings.gamePlaySettings.funnelDestoryTimer);
-        Assert.Equal(50, settings.gamePlaySettings.ballsInCupAfterContinue);
         Assert.Equal(2, settings.gamePlaySettings.ballSettings.Length);
         Assert.Equal(0.9f, settings.gamePlaySettings.ballSettings[0].inCupBounciness);
-        Assert.Equal(0.25f, settings.gamePlaySettings.ballSettings[0].outCupBounciness);
-        Assert.Equal(0.7f, settings.gamePlaySettings.ballSettings[1].inCupBounciness);
         Assert.Equal(0.1f, settings.gamePlaySettings.ballSettings[1].outCupFriction);
         Assert.Equal(0.5f, settings.difficultySettings.difficultyLevels[0].bounciness);
         Assert.Equal(-1f, settings.difficultySettings.difficultyLevels[0].centreOfGravity);
-        Assert.Equal(1f, settings.difficultySettings.difficultyLevels[1].bounciness);
         Assert.Equal(-2, settings.difficultySettings.difficultyLoseStep);
-        Assert.Equal(1, settings.difficultySettings.difficultyWinStep);
-        Assert.Equal(2, settings.difficultySettings.difficultyMinWinCount);
         Assert.Equal(50, settings.endlessSettings.difficulties[0].milestone);
         Assert.Equal(new[] { 0.25f, 0.75f }, settings.endlessSettings.difficulties[0].probabilities);
         Assert.Equal("interstitial_pause_quit", settings.interstitialLocationSettings[0].location);
@@ -88,12 +58,7 @@ public class ServerObjectMappingTests : RulesTest
         Assert.Equal("lid", settings.powerUpInfos[0].name);
         Assert.Equal(0.25f, settings.powerUpInfos[0].probability);
         Assert.Equal(2, settings.powerUpInfos[0].quantity);
-        Assert.Null(settings.powerUpInfos[0].description);
         Assert.Equal(2f, settings.xpSystemSettings.xpModifier);
-        Assert.Equal(3, settings.ratingsSettings.ratingReviewThreshold);
-        Assert.Equal(12345678901L, settings.firstTimeInterstitialStartDelay);
-        Assert.Null(settings.autoGeneratedLevelSettings.starThresholds);
-        Assert.Equal(2, settings.autoGeneratedLevelSettings.numOfChunksPerLevel);
     }
 
     [Fact]

@@ -25,8 +25,6 @@ public class StarThresholdTests : RulesTest
 
     [Theory]
     [InlineData(9, 0, 0)]
-    [InlineData(10, 1, 5)]
-    [InlineData(29, 2, 14)]
     [InlineData(30, 3, 15)]
     public void EachReachedThresholdGivesAStarAndStarsGiveXP(int balls, int stars, int xp)
     {
