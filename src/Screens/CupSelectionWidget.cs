@@ -35,7 +35,8 @@ public class CupSelectionWidget : BaseBehaviour
     }
 
     /// <summary>
-    /// Reads the mode's cups again, so a cup just bought is among them, and shows the active one.
+    /// Reads the mode's cups again, so a cup just bought is among them, and shows the active one,
+    /// equipped as the level manager's current cup, so the mode plays the cup it shows.
     /// </summary>
     public void CupPurchased()
     {
@@ -49,6 +50,8 @@ public class CupSelectionWidget : BaseBehaviour
                 m_activeCupIndex = i;
             }
         }
+        MonoSingleton<InventoryItemThemeManager>.Instance.EquipItem(m_cups[m_activeCupIndex].GetDetails());
+        MonoSingleton<LevelManager>.Instance.SetCurrentCup(m_cups[m_activeCupIndex]);
         ShowActiveCup();
     }
 

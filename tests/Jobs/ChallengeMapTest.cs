@@ -29,6 +29,12 @@ public class ChallengeMapTest : JobTest
         Run("press CustomiseScreen.OnBackPressed", "wait 1");
         Assert.Contains("m_cupName: beginner", Show());
 
+        // Each mode shows and plays its own cup: the endless screen keeps regular, the map beginner.
+        Run("press ChallengeMapScreen.OnBackClicked", "press StartScreen.OnEndlessModePressed", "press EndlessCupSelectionScreen.OnPlayPressed", "wait 1");
+        Assert.Contains("mode ENDLESS, level 0, cup regular", Show());
+        Run("press GameplayScreen.OnPausePressed", "press GameplayScreen.OnPauseQuitPressed", "wait 1", "press StartScreen.OnChallengesPressed", "wait 1");
+        Assert.Contains("m_cupName: beginner", Show());
+
         // A level done for the first time counts towards the free prize (3 in the settings).
         SaveDataManager.SetInt("number_of_levels_since_free_prize_shown", 2);
         Run("press LevelCell#21.OnPress", "wait 1");
