@@ -43,6 +43,26 @@ public class ChallengeMapTest : JobTest
         Assert.Contains("m_uiStarsOwned: 3", Show());
         Assert.Contains("Title: Free prize", Show());
         Assert.False(Cell(2).GetLocked());
+
+        // Claimed with no video, nothing; with the video, the XP to the next XP level (100), shown
+        // on the bar; the popup hides and the map scrolls.
+        Run("offline", "press FreePrizePopUp.OnClaimPressed", "online");
+        Assert.Contains("Title: Free prize", Show());
+        Run("press FreePrizePopUp.OnClaimPressed", "wait 2", "drag -1500", "wait 3");
+        Assert.Equal(100, SaveDataManager.GetInt("xp_total", 0));
+        Assert.Contains("m_levelUpText: Level up!", Show());
+        Assert.Contains("m_uiZoneName: Zone 2", Show());
+        Assert.DoesNotContain("Free prize", Show());
+        Assert.Equal(0, SaveDataManager.GetInt("number_of_levels_since_free_prize_shown", 0));
+
+        // Closed, no prize; the count starts again too.
+        SaveDataManager.SetInt("number_of_levels_since_free_prize_shown", 2);
+        Run("press LevelCell#22.OnPress", "wait 1", "press StarRequirementPopup.OnPlayPressed", "wait 3", "trigger Finish Cup_beginner", "wait 5.5", "press GameplayScreen.OnGameOverQuitPressed", "wait 1");
+        int xp = SaveDataManager.GetInt("xp_total", 0);
+        Run("press FreePrizePopUp.OnClosePressed");
+        Assert.DoesNotContain("Free prize", Show());
+        Assert.Equal(xp, SaveDataManager.GetInt("xp_total", 0));
+        Assert.Equal(0, SaveDataManager.GetInt("number_of_levels_since_free_prize_shown", 0));
         Assert.Empty(EngineHost.Exceptions);
     }
 

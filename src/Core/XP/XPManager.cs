@@ -44,6 +44,14 @@ namespace Core.XP
             return GetLevelForXP(GetXP() + xp) > GetLevel();
         }
 
+        /// <summary>
+        /// The XP still needed for the next level, below the level cap.
+        /// </summary>
+        public int GetXPToNextLevel()
+        {
+            return LEVEL_THRESHOLDS[GetLevel()] - GetXP();
+        }
+
         public void GiveXP(int xp)
         {
             int total = System.Math.Min(GetXP() + xp, LEVEL_THRESHOLDS[LEVEL_THRESHOLDS.Length - 1]);
