@@ -7,7 +7,7 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// The example's commands, each one line: wait SECONDS, tap, drag DY, press Type.Method [args],
+/// The example's commands, each one line: wait SECONDS, tap, drag DY, back, press Type.Method [args],
 /// touch OBJECT, trigger OBJECT OTHER [exit|stay], offline, online, show. Press acts on the first active
 /// object of the type in hierarchy order, or the N-th with Type#N.Method; a static method is called as is.
 /// An argument is a number, a word, an enum value, x,y for a Vector2 or an object's name for a component.
@@ -53,6 +53,11 @@ public static class Commands
 				EngineHost.MouseUp(point);
 				EngineHost.Step();
 				return "dragged " + dy;
+			case "back":
+				// The device's back button: the Escape key down for a frame.
+				EngineHost.KeyDown(KeyCode.Escape);
+				EngineHost.Step();
+				return "back";
 			case "press":
 				return Press(words[1], words.Skip(2).ToArray());
 			case "touch":
@@ -105,7 +110,7 @@ public static class Commands
 		Type type = s_game.GetTypes().First(t => t.Name == typeName || t.FullName == typeName);
 		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
 			.First(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
-		// A static method is the device or system reporting in (the back button, a permission answer).
+		// A static method is the device or system reporting in (a permission answer).
 		Component component = method.IsStatic ? null : EngineHost.LiveObjects()
 			.Where(go => go.transform.parent == null && go.activeInHierarchy)
 			.SelectMany(go => go.GetComponentsInChildren<Component>(false).Where(c => type.IsInstanceOfType(c)))

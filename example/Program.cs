@@ -16,7 +16,7 @@ public static class Program
 	{
 		string dataFolder = args.Length > 0 ? args[0] : Path.Combine(Environment.CurrentDirectory, "game-data");
 		Scene.Build(dataFolder);
-		Console.WriteLine("The game is running. Commands: wait SECONDS, tap, drag DY, press Type.Method [args], touch OBJECT, trigger OBJECT OTHER, offline, online, show, quit");
+		Console.WriteLine("The game is running. Commands: wait SECONDS, tap, drag DY, back, press Type.Method [args], touch OBJECT, trigger OBJECT OTHER, offline, online, show, quit");
 		EngineHost.Run(0.5f);
 
 		string line;

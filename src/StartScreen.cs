@@ -101,9 +101,6 @@ public class StartScreen : XPBarScreen
         MonoSingleton<AdsManager>.Instance.LoadInterstitial();
         m_arButton.gameObject.SetActive(MonoSingleton<SpillzAR>.Instance.IsArSupportedForDevice());
         DeviceCamera.CameraAuthorised += HandleCameraAuthorised;
-
-        GeneralEvents.FacebookAccountSwapped += HandleFacebookAccountSwapped;
-        GeneralEvents.SystemBackPressed += OnSystemBackButtonPressed;
     }
 
     protected override void Start()
@@ -166,6 +163,8 @@ public class StartScreen : XPBarScreen
         // Added on each enable and removed in OnDisable, so only one subscription exists while the
         // screen is shown.
         AdEvents.AdsAvailability += CheckNoAds;
+        GeneralEvents.FacebookAccountSwapped += HandleFacebookAccountSwapped;
+        GeneralEvents.SystemBackPressed += OnSystemBackButtonPressed;
         // Taps are re-enabled on each return to this screen. The play and AR buttons clear
         // m_allowTap to block double navigation.
         m_allowTap = true;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Core.Events;
 using Core.Utils;
 using UnityEngine;
 
@@ -7,11 +8,20 @@ namespace UI
 	/// <summary>
 	/// The stack of screens. Each screen is a copy of its prefab created under the root canvas
 	/// (the bootstrap's); only the top screen is active unless it was pushed as an overlay, which
-	/// leaves the screen beneath it active.
+	/// leaves the screen beneath it active. The device's back button, which reaches the game as the
+	/// Escape key, raises GeneralEvents.SystemBackPressed.
 	/// </summary>
 	public class ScreenManager : MonoSingleton<ScreenManager>
 	{
 		private readonly List<Screen> m_screens = new List<Screen>();
+
+		private void Update()
+		{
+			if (Input.GetKeyDown(KeyCode.Escape))
+			{
+				GeneralEvents.SendSystemBackPressed();
+			}
+		}
 
 		public Canvas GetCanvas()
 		{

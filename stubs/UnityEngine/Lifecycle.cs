@@ -551,6 +551,8 @@ namespace UnityEngine
 		public static void MouseDown(Vector3 screenPosition) { Input.Press(screenPosition, true); }
 		public static void MouseUp(Vector3 screenPosition) { Input.Press(screenPosition, false); }
 		public static void MouseMove(Vector3 screenPosition) { Input.Move(screenPosition); }
+		// The key is down in the next frame only.
+		public static void KeyDown(KeyCode key) { Input.PressKey(key); }
 
 		// A template outside the live scene: its scripts get no messages; children added are templates too.
 		public static GameObject CreatePrefab(string name) { return new GameObject(name, true); }

@@ -38,16 +38,23 @@ namespace UnityEngine
 		}
 	}
 
-	// The mouse (button 0) only; a press or release set by the host shows for one frame.
+	public enum KeyCode { Escape = 27 }
+
+	// The mouse (button 0) and a key held down for one frame; a press or release set by the host
+	// shows for one frame.
 	public static class Input
 	{
 		private static bool s_held, s_down, s_up, s_pendingDown, s_pendingUp;
 		private static Vector3 s_position, s_pendingPosition;
+		private static KeyCode? s_keyDown, s_pendingKey;
 
 		public static Vector3 mousePosition { get { return s_position; } }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && s_up; }
 		public static bool GetMouseButton(int button) { return button == 0 && (s_held || s_down); }
+		public static bool GetKeyDown(KeyCode key) { return s_keyDown == key; }
+
+		internal static void PressKey(KeyCode key) { s_pendingKey = key; }
 
 		internal static void Press(Vector3 position, bool down)
 		{
@@ -82,13 +89,16 @@ namespace UnityEngine
 				s_held = false;
 			}
 			s_pendingDown = s_pendingUp = false;
+			s_keyDown = s_pendingKey;
+			s_pendingKey = null;
 		}
 
-		internal static void EndFrame() { s_down = s_up = false; }
+		internal static void EndFrame() { s_down = s_up = false; s_keyDown = null; }
 
 		internal static void Reset()
 		{
 			s_held = s_down = s_up = s_pendingDown = s_pendingUp = false;
+			s_keyDown = s_pendingKey = null;
 			s_position = s_pendingPosition = Vector3.zero;
 		}
 	}

@@ -16,13 +16,17 @@ public class StartScreenTest : JobTest
         Assert.Contains(m_log, line => line.StartsWith("OpenURL market://"));
 
         // The back button sends the game to the background when nothing covers the screen.
-        Run("press GeneralEvents.SendSystemBackPressed");
+        Run("back");
         Assert.Contains(m_log, line => line.EndsWith("moveTaskToBack(True)"));
+        m_log.Clear();
 
         // AR asks for the camera; the answer opens the AR challenge list.
         Run("press StartScreen.OnARPressed", "press DeviceCamera.OnCameraAuthorised true", "wait 1");
         Assert.Contains("[ChallengeScreen(Clone)]", Show());
-        Run("press ChallengeScreen.OnBackPressed", "wait 1", "press StartScreen.OnEndlessModePressed", "wait 1");
+        // Back on the start screen, the back button is heard again.
+        Run("press ChallengeScreen.OnBackPressed", "wait 1", "back");
+        Assert.Contains(m_log, line => line.EndsWith("moveTaskToBack(True)"));
+        Run("press StartScreen.OnEndlessModePressed", "wait 1");
         Assert.Contains("[EndlessCupSelectionScreen(Clone)]", Show());
         Run("press EndlessCupSelectionScreen.OnBackPressed", "wait 1", "press StartScreen.OnChallengesPressed", "wait 1");
         Assert.Contains("[ChallengeMapScreen(Clone)]", Show());
