@@ -17,8 +17,10 @@ public static class Program
 		string dataFolder = args.Length > 0 ? args[0] : Path.Combine(Environment.CurrentDirectory, "game-data");
 		Scene.Build(dataFolder);
 		Console.WriteLine("The game is running. Commands: wait SECONDS, tap, drag DY, back, press Type.Method [args], touch OBJECT, trigger OBJECT OTHER, offline, online, show, quit");
-		EngineHost.Run(0.5f);
 
+		// The first half second of frames (the boot, the downloads) runs at the first command other
+		// than offline or online, so those given first act before the first frame.
+		bool started = false;
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
@@ -26,6 +28,11 @@ public static class Program
 			if (line.Length == 0 || line.StartsWith("#"))
 			{
 				continue;
+			}
+			if (!started && line != "offline" && line != "online")
+			{
+				EngineHost.Run(0.5f);
+				started = true;
 			}
 			Console.WriteLine("> " + line);
 			if (line == "quit")

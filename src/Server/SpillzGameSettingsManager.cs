@@ -1,14 +1,18 @@
+using System.IO;
 using Core.Utils;
 using Kanga;
 using SpillzServerObjects;
 
 /// <summary>
-/// The game's settings: the defaults of SpillzGameSettings until S3Manager delivers the settings
-/// JSON, then a fresh object mapped from it (keys the JSON lacks keep their defaults). Each set is
-/// applied through the SDK's GameSettingsManager, which raises GameSettingsUpdated.
+/// The game's settings: the built-in settings JSON shipped inside the game
+/// (Server/SpillzSettings.json) until S3Manager delivers the downloaded one; each is mapped onto a
+/// fresh object (keys the JSON lacks keep their defaults) and applied through the SDK's
+/// GameSettingsManager, which raises GameSettingsUpdated.
 /// </summary>
 public class SpillzGameSettingsManager
 {
+    private const string BUILT_IN_SETTINGS = "Server.SpillzSettings.json";
+
     private static SpillzGameSettingsManager s_instance;
 
     public static SpillzGameSettingsManager Instance
@@ -18,7 +22,10 @@ public class SpillzGameSettingsManager
             if (s_instance == null)
             {
                 s_instance = new SpillzGameSettingsManager();
-                s_instance.Apply(new SpillzGameSettings());
+                using (StreamReader reader = new StreamReader(typeof(SpillzGameSettingsManager).Assembly.GetManifestResourceStream(BUILT_IN_SETTINGS)))
+                {
+                    s_instance.HandleRecievedGameSettings(reader.ReadToEnd());
+                }
             }
             return s_instance;
         }

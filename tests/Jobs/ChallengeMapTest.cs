@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Core.Utils;
 using UnityEngine;
@@ -37,6 +38,23 @@ public class ChallengeMapTest : JobTest
         Assert.Contains("m_uiStarsOwned: 3", Show());
         Assert.Contains("Title: Free prize", Show());
         Assert.False(Cell(2).GetLocked());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void TheLevelsAreAskedForAgainWhenTheMapOpensOnceTheNetworkIsBack()
+    {
+        // A first start without a network: the login's level requests fail.
+        Directory.Delete(m_dataFolder, true);
+        Restart(true);
+        Run("tap", "wait 1", "touch Shape1", "touch Shape2", "trigger Finish Cup_regular", "wait 6", "press GameplayScreen.OnGameOverQuitPressed", "wait 1");
+        Assert.Null(LevelManager.Instance.GetLevelSettings(false));
+
+        Run("online", "press StartScreen.OnChallengesPressed", "wait 1");
+        Assert.Contains("m_uiZoneName: Zone 1", Show());
+        Assert.False(Cell(1).GetLocked());
+        StartLevel(21);
+        Assert.Contains("mode CHALLENGE, level 0, cup regular holds 30 balls", Show());
         Assert.Empty(EngineHost.Exceptions);
     }
 

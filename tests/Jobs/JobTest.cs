@@ -26,20 +26,25 @@ public abstract class JobTest
     }
 
     /// <summary>
-    /// Builds the scene on the data folder and lets the boot run. The managers the game keeps in
-    /// statics start afresh, as in a new process: the save data and the server connection are read
-    /// again and the settings are the defaults until the download.
+    /// Builds the scene on the data folder and lets the boot run, offline from the first frame if
+    /// asked. The managers the game keeps in statics start afresh, as in a new process: the save
+    /// data and the server connection are read again and the settings are the built-in ones until
+    /// the download.
     /// </summary>
-    protected void Restart()
+    protected void Restart(bool offline = false)
     {
         typeof(SpillzSaveManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(SpillzServer).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(SpillzGameSettingsManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(S3Manager).GetField("OnRecievedGameSettings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         FtueLevel.SetFailedFirstAttempt(false);
         // The same random sequence each run, so a job's outcome does not depend on the tests before.
         UnityEngine.Random.InitState(7);
         Scene.Build(m_dataFolder);
-        SpillzGameSettingsManager settings = SpillzGameSettingsManager.Instance;
-        S3Manager.SendReceivedGameSettingsEvent("{}");
+        if (offline)
+        {
+            Run("offline");
+        }
         EngineHost.Run(0.5f);
     }
 
