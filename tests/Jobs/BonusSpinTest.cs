@@ -1,5 +1,5 @@
-using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -14,9 +14,8 @@ public class BonusSpinTest : JobTest
     public void TheSecondEndlessPlayOffersASpinThatAppliesAPowerUp()
     {
         PastTutorial();
-        // Only the lid (10 s), so the test does not depend on the random pick.
-        SpillzServerObjects.SpillzGameSettings settings = SpillzGameSettingsManager.Instance.GetGameSettings();
-        settings.powerUpInfos = Array.FindAll(settings.powerUpInfos, info => info.name == "lid");
+        // Only the lid (10 s, the first power-up), so the test does not depend on the random pick.
+        DownloadSettings(settings => settings["powerUpInfos"] = new JsonArray(settings["powerUpInfos"][0].DeepClone()));
 
         Run("press StartScreen.OnEndlessModePressed", "wait 1", "press EndlessCupSelectionScreen.OnPlayPressed", "wait 1");
         Assert.DoesNotContain("to spin", Show());

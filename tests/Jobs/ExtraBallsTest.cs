@@ -11,7 +11,7 @@ public class ExtraBallsTest : JobTest
     {
         PastTutorial();
         // Only the helper cup offer, so the test does not depend on the random pick between the two.
-        SpillzGameSettingsManager.Instance.GetGameSettings().popUpExtraBallsSettings.extraBalls = false;
+        DownloadSettings(settings => settings["popUpRewardSettings"]["extraBalls"] = false);
         Run(Plays.OpenMap);
         StartLevel(21);
         Assert.DoesNotContain("bumper cup", Commands.Show());

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using KangaServer;
 using UnityEngine;
 
@@ -46,6 +47,16 @@ public abstract class JobTest
             Run("offline");
         }
         EngineHost.Run(0.5f);
+    }
+
+    /// <summary>
+    /// The shipped settings with the test's changes, delivered as the download delivers them.
+    /// </summary>
+    protected static void DownloadSettings(Action<JsonObject> change)
+    {
+        JsonObject settings = JsonNode.Parse(File.ReadAllText(Path.Combine(Scene.RepositoryFolder(), "src", "Server", "SpillzSettings.json"))).AsObject();
+        change(settings);
+        S3Manager.SendReceivedGameSettingsEvent(settings.ToJsonString());
     }
 
     /// <summary>
