@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Core.Utils;
 using UnityEngine;
@@ -63,6 +64,23 @@ public class ChallengeMapTest : JobTest
         Assert.DoesNotContain("Free prize", Show());
         Assert.Equal(xp, SaveDataManager.GetInt("xp_total", 0));
         Assert.Equal(0, SaveDataManager.GetInt("number_of_levels_since_free_prize_shown", 0));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void TheLevelsAreAskedForAgainWhenTheMapOpensOnceTheNetworkIsBack()
+    {
+        // A first start without a network: the login's level requests fail.
+        Directory.Delete(m_dataFolder, true);
+        Restart(true);
+        Run("tap", "wait 1", "touch Shape1", "touch Shape2", "trigger Finish Cup_regular", "wait 6", "press GameplayScreen.OnGameOverQuitPressed", "wait 1");
+        Assert.Null(LevelManager.Instance.GetLevelSettings(false));
+
+        Run("online", "press StartScreen.OnChallengesPressed", "wait 1");
+        Assert.Contains("m_uiZoneName: Zone 1", Show());
+        Assert.False(Cell(1).GetLocked());
+        StartLevel(21);
+        Assert.Contains("mode CHALLENGE, level 0, cup regular holds 30 balls", Show());
         Assert.Empty(EngineHost.Exceptions);
     }
 
