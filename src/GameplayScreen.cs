@@ -614,6 +614,11 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         m_bestDistance = SpillzSaveManager.Instance.GetEndlessScore();
         m_alreadyPlayedNewHighScoreAnim = false;
 
+        if (m_settings.gamePlaySettings.isFUTEEnabledOnEndless)
+        {
+            StartCoroutine(ShowSmashShapeHint(m_arena));
+        }
+
         // Logged-out players get a marker for their own best only.
         if (!FacebookHelper.IsLoggedIn())
         {
@@ -1185,9 +1190,9 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         }
 
         m_distanceTravelled.text = m_distance + "m";
-        // The label shows the live distance once the arena distance passes the best, and the
+        // The label shows the live distance once the shown distance passes the best, and the
         // stored best before that.
-        m_highScoreText.text = string.Format(TextManager.Get("GameplayScreen.HighscoreEndlessText"), endlessArena.GetDistance() > m_bestDistance ? m_distance : m_bestDistance);
+        m_highScoreText.text = string.Format(TextManager.Get("GameplayScreen.HighscoreEndlessText"), m_distance > m_bestDistance ? m_distance : m_bestDistance);
 
         // Switching the object off and on runs its enable-time behaviour again from the start. The
         // flag limits this to once per play, and a best of 0 never triggers it.
@@ -1360,10 +1365,9 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         // The countdown has run out. The play is over from here and the distance stops updating.
         AdsManager.Instance.EnableBannerAds(false);
         m_stopCounting = true;
-        EndlessArena arena = (EndlessArena)m_arena;
         RemoveFtueHand();
 
-        if (arena.GetDistance() > m_bestDistance)
+        if (m_distance > m_bestDistance)
         {
             // TIMES_BEATEN is saved, and the new total is passed to MenuObserver.
             int timesBeaten = SaveDataManager.GetInt("TIMES_BEATEN", 0);
@@ -2327,6 +2331,23 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
             ftueHandTemp.transform.SetParent(transform, false);
 
             m_ftueHand = ftueHandTemp.GetComponent<FtueHand>();
+        }
+    }
+
+    /// <summary>
+    /// The smash-a-shape hint: when the delay passes with no shape pressed in this arena's play,
+    /// the hand points at a shape of the top block, just under the cup.
+    /// </summary>
+    IEnumerator ShowSmashShapeHint(Arena arena)
+    {
+        yield return new WaitForSeconds(m_settings.gamePlaySettings.timeDelayShowSmashShapeHint);
+
+        if (m_arena == arena && m_shapesPoppedCount == 0 && !m_stopCounting)
+        {
+            Shape[] shapes = arena.GetLevelContainer().GetComponentsInChildren<Shape>();
+            CreateFtueHand();
+            m_ftueHand.SetPosition(shapes[shapes.Length - 1].transform.position);
+            m_ftueHand.ShowAsTakeGoPrompt(FtueHandFinished);
         }
     }
 

@@ -39,9 +39,12 @@ public class Arena : BaseBehaviour
         get { return m_level; }
     }
 
+    /// <summary>
+    /// The current cup's spawner; endless replaces the cup after a continue.
+    /// </summary>
     public BallSpawner spawner
     {
-        get { return m_spawner; }
+        get { return m_cup.GetBallSpawner(); }
     }
 
     /// <summary>

@@ -4,13 +4,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The tilt tutorial: tells the player that tilting the phone moves the balls, for SHOW_TIME
-/// seconds or until pressed.
+/// The tilt tutorial: tells the player that tilting the phone moves the balls, for the settings'
+/// tiltFTUEDuration seconds or until pressed.
 /// </summary>
 public class FTUEPhoneTilt : BaseBehaviour
 {
-    private const float SHOW_TIME = 3.0f;
-
     [SerializeField]
     private Text m_message = null;
 
@@ -19,7 +17,7 @@ public class FTUEPhoneTilt : BaseBehaviour
     public void OnShow()
     {
         m_message.text = TextManager.Get("FTUE.PhoneTilt");
-        m_timer = SHOW_TIME;
+        m_timer = SpillzGameSettingsManager.Instance.GetGameSettings().m_accelSettings.tiltFTUEDuration;
     }
 
     public void OnClosePressed()

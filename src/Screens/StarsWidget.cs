@@ -24,8 +24,6 @@ public class StarsWidget : BaseBehaviour
     private GameObject m_doubleXPButton = null;
     [SerializeField]
     private Text m_xpText = null;
-    [SerializeField]
-    private XPBar m_xpBar = null;
 
     private Level m_level;
     private int m_numBalls;
@@ -130,10 +128,7 @@ public class StarsWidget : BaseBehaviour
     {
         if (m_xpToGive > 0)
         {
-            XPManager xpManager = MonoSingleton<XPManager>.Instance;
-            bool levelUp = xpManager.WillLevelUp(m_xpToGive);
-            xpManager.GiveXP(m_xpToGive);
-            m_xpBar.AddXP(m_xpToGive, levelUp);
+            MonoSingleton<XPManager>.Instance.GiveXP(m_xpToGive);
             m_xpText.text = string.Format(TextManager.Get("XPBar.Gained"), m_xpToGive);
         }
     }

@@ -1,12 +1,14 @@
 using System;
+using Core.Events;
 using Core.Localisation;
 using Core.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The XP bar of the XP screens. An award counts up over FILL_TIME; an award that levels the
-/// player up then shows the level-up panel, which stays until the player closes it.
+/// The XP bar of the XP screens; while active it shows each award XPManager gives. An award counts
+/// up over FILL_TIME; an award that levels the player up then shows the level-up panel, which
+/// stays until the player closes it.
 /// </summary>
 public class XPBar : BaseBehaviour
 {
@@ -32,10 +34,22 @@ public class XPBar : BaseBehaviour
     private float m_toolTipTimer;
     private Action m_onBarFinished;
 
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        XPSystemEvents.XPGiven += AddXP;
+    }
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        XPSystemEvents.XPGiven -= AddXP;
+    }
+
     /// <summary>
     /// Shows an award that XPManager has just given; levelUp is what WillLevelUp said before it.
     /// </summary>
-    public void AddXP(int xp, bool levelUp)
+    void AddXP(int xp, bool levelUp)
     {
         m_xpGained = xp;
         m_shownXP = 0;

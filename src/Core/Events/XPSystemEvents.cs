@@ -10,11 +10,24 @@ namespace Core.Events
         /// </summary>
         public static event Action<bool> DoubleXPLevelUp;
 
+        /// <summary>
+        /// Raised by each award XPManager gives, with the XP and whether it levels the player up.
+        /// </summary>
+        public static event Action<int, bool> XPGiven;
+
         public static void SendDoubleXPLevelUp(bool levelUp)
         {
             if (DoubleXPLevelUp != null)
             {
                 DoubleXPLevelUp(levelUp);
+            }
+        }
+
+        public static void SendXPGiven(int xp, bool levelUp)
+        {
+            if (XPGiven != null)
+            {
+                XPGiven(xp, levelUp);
             }
         }
     }

@@ -1,3 +1,4 @@
+using Core.Events;
 using Core.Utils;
 
 namespace Core.XP
@@ -44,10 +45,15 @@ namespace Core.XP
             return GetLevelForXP(GetXP() + xp) > GetLevel();
         }
 
+        /// <summary>
+        /// Saves the award and tells the XP bar.
+        /// </summary>
         public void GiveXP(int xp)
         {
+            bool levelUp = WillLevelUp(xp);
             int total = System.Math.Min(GetXP() + xp, LEVEL_THRESHOLDS[LEVEL_THRESHOLDS.Length - 1]);
             SaveDataManager.SetInt(KEY_XP, total);
+            XPSystemEvents.SendXPGiven(xp, levelUp);
         }
 
         private static int GetLevelForXP(int xp)
