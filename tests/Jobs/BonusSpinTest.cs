@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -33,6 +34,27 @@ public class BonusSpinTest : JobTest
         Assert.Contains("m_timeText: 5", Show());
         Run("wait 5.5");
         Assert.False(Lid().activeSelf);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void StartingDeeperTakesTheBallsDownWithTheCup()
+    {
+        PastTutorial();
+        // The shipped settings with start deeper the only power-up the spin can pick.
+        string file = Path.Combine(Scene.RepositoryFolder(), "stubs", "SettingsHost", "Spillz", "SpillzConfig-" + S3Manager.GetApplicationVersion() + ".json");
+        S3Manager.SendReceivedGameSettingsEvent(File.ReadAllText(file).Replace("\"lid\", \"probability\": 0.25", "\"lid\", \"probability\": 0")
+            .Replace("\"low_gravity\", \"probability\": 0.25", "\"low_gravity\", \"probability\": 0").Replace("\"extra_balls\", \"probability\": 0.25", "\"extra_balls\", \"probability\": 0"));
+
+        Run("press StartScreen.OnEndlessModePressed", "wait 1", "press EndlessCupSelectionScreen.OnPlayPressed", "wait 1",
+            "trigger Cup_regular Ball exit", "wait 8", "press GameplayScreen.OnNoThanksPressed", "wait 2",
+            "press GameplayScreen.OnGameOverRetryPressed", "press GameplayScreen.OnGameOverRetryPressed", "wait 1");
+        float ballAboveCup = Active<Ball>().transform.position.y - Active<Cup>().transform.position.y;
+        Run("press GameplayScreen.OnBonusSpinPressed", "wait 2.5");
+        Assert.Contains("m_result: Start some metres down", Show());
+        // The shapes under the cup are smashed as the cup goes down; the balls go with it.
+        Run("wait 2");
+        Assert.Equal(ballAboveCup, Active<Ball>().transform.position.y - Active<Cup>().transform.position.y, 3);
         Assert.Empty(EngineHost.Exceptions);
     }
 

@@ -1,3 +1,4 @@
+using System.IO;
 using Core.Utils;
 using UnityEngine;
 using Xunit;
@@ -37,6 +38,69 @@ public class EndlessTest : JobTest
         // The next run marks the best on the way down.
         Run("press StartScreen.OnEndlessModePressed", "wait 1", "press EndlessCupSelectionScreen.OnPlayPressed", "wait 1");
         Assert.Contains("m_name: Your best\n  m_distanceText: 22m", Show());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void AContinueWaitsForTheNextLossTheBarShowsTheXPAndAShorterRunKeepsTheBest()
+    {
+        PastTutorial();
+        Run("press StartScreen.OnEndlessModePressed", "wait 1", "press EndlessCupSelectionScreen.OnPlayPressed", "wait 3", "trigger Cup_regular Ball exit", "wait 4");
+
+        // After a continue the countdown starts only when the new cup loses its balls: the panel
+        // comes back after the grace second, not sooner.
+        Run("press GameplayScreen.OnContinuePressed", "wait 1", "trigger Cup_regular Ball exit", "wait 0.5");
+        Assert.Null(Active<EndlessOverWidget>());
+        Run("wait 3.5");
+        Assert.Contains("m_score: 6\n  m_bestScore: 6", Show());
+
+        // The endless award reaches the bar, with the level-up panel when it levels up.
+        SaveDataManager.SetInt("xp_total", 99);
+        Run("press EndlessOverWidget.AnimEventGiveXP", "wait 2");
+        Assert.Contains("m_levelUpText: Level up!\n  m_xpText: +3 XP", Show());
+        Run("press GameplayScreen.OnGameOverQuitPressed", "press XPBar.OnLevelUpClosed", "wait 1");
+
+        // A run that ends one shown metre short, though more than 6 m down, leaves the best alone.
+        int timesBeaten = SaveDataManager.GetInt("TIMES_BEATEN", 0);
+        Run("press StartScreen.OnEndlessModePressed", "wait 1", "press EndlessCupSelectionScreen.OnPlayPressed", "wait 8", "trigger Cup_regular Ball exit", "wait 4");
+        Assert.Contains("m_highScoreText: Best: 6m", Show());
+        Assert.Contains("m_score: 5\n  m_bestScore: 6", Show());
+        Run("press EndlessOverWidget.AnimEventGiveXP", "press GameplayScreen.OnGameOverQuitPressed", "wait 1");
+        Assert.Contains("HighScore: 6", Show());
+        Assert.Equal(timesBeaten, SaveDataManager.GetInt("TIMES_BEATEN", 0));
+        Restart();
+        Assert.Contains("HighScore: 6", Run("tap", "wait 1", "show"));
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void WithNoTapTheHandShowsAfterTheDelayAndTheTiltTutorialStaysItsTime()
+    {
+        PastTutorial();
+        // The shipped settings with a 2 s hint delay and a 5 s tilt tutorial, tilt on in endless.
+        string file = Path.Combine(Scene.RepositoryFolder(), "stubs", "SettingsHost", "Spillz", "SpillzConfig-" + S3Manager.GetApplicationVersion() + ".json");
+        S3Manager.SendReceivedGameSettingsEvent(File.ReadAllText(file).Replace("\"timeDelayShowSmashShapeHint\": 3", "\"timeDelayShowSmashShapeHint\": 2")
+            .Replace("\"endlessEnabled\": false", "\"endlessEnabled\": true").Replace("\"tiltFTUEDuration\": 4", "\"tiltFTUEDuration\": 5"));
+        Run("press StartScreen.OnEndlessModePressed", "wait 1", "press EndlessCupSelectionScreen.OnPlayPressed", "wait 1.9");
+        Assert.Null(Active<FtueHand>());
+        Assert.Contains("m_message: Tilt your phone to steer the balls", Show());
+
+        // The hand shows over a shape; with no animation playback the prompt ends, and the hand
+        // goes, a frame later, so the frames are stepped one by one.
+        FtueHand hand = null;
+        for (int frame = 0; frame < 6 && hand == null; frame++)
+        {
+            EngineHost.Step();
+            hand = Active<FtueHand>();
+        }
+        Assert.NotNull(hand);
+        Vector3 pointed = hand.transform.GetChild(0).position;
+        Assert.Contains(Object.FindObjectsOfType<Shape>(), shape => shape.transform.position == pointed);
+
+        Run("wait 2.9");
+        Assert.Contains("Tilt your phone", Show());
+        Run("wait 0.2");
+        Assert.DoesNotContain("Tilt your phone", Show());
         Assert.Empty(EngineHost.Exceptions);
     }
 }
