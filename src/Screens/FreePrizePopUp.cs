@@ -23,8 +23,6 @@ public class FreePrizePopUp : BaseBehaviour
     private Text m_claimText = null;
     [SerializeField]
     private Text m_closeText = null;
-    [SerializeField]
-    private XPBar m_xpBar = null;
 
     protected override void OnEnable()
     {
@@ -46,9 +44,7 @@ public class FreePrizePopUp : BaseBehaviour
             if (result == AdsManager.VideoResult.Finished)
             {
                 XPManager xpManager = MonoSingleton<XPManager>.Instance;
-                int xp = xpManager.GetXPToNextLevel();
-                xpManager.GiveXP(xp);
-                m_xpBar.AddXP(xp, true);
+                xpManager.GiveXP(xpManager.GetXPToNextLevel());
                 Hide();
             }
         }, FREE_PRIZE_REWARD_AD);

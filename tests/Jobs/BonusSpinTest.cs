@@ -35,6 +35,25 @@ public class BonusSpinTest : JobTest
         Assert.Empty(EngineHost.Exceptions);
     }
 
+    [Fact]
+    public void StartingDeeperTakesTheBallsDownWithTheCup()
+    {
+        PastTutorial();
+        // The shipped settings with start deeper the only power-up the spin can pick.
+        DownloadSettings(settings => settings["powerUpInfos"] = new JsonArray(settings["powerUpInfos"][2].DeepClone()));
+
+        Run("press StartScreen.OnEndlessModePressed", "wait 1", "press EndlessCupSelectionScreen.OnPlayPressed", "wait 1",
+            "trigger Cup_regular Ball exit", "wait 8", "press GameplayScreen.OnNoThanksPressed", "wait 2",
+            "press GameplayScreen.OnGameOverRetryPressed", "press GameplayScreen.OnGameOverRetryPressed", "wait 1");
+        float ballAboveCup = Active<Ball>().transform.position.y - Active<Cup>().transform.position.y;
+        Run("press GameplayScreen.OnBonusSpinPressed", "wait 2.5");
+        Assert.Contains("m_result: Start some metres down", Show());
+        // The shapes under the cup are smashed as the cup goes down; the balls go with it.
+        Run("wait 2");
+        Assert.Equal(ballAboveCup, Active<Ball>().transform.position.y - Active<Cup>().transform.position.y, 3);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
     static GameObject Lid()
     {
         return EngineHost.LiveObjects().Single(go => go.name == "Lid" && go.transform.parent.GetComponent<Cup>().isActiveAndEnabled);

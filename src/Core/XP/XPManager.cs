@@ -1,3 +1,4 @@
+using Core.Events;
 using Core.Utils;
 
 namespace Core.XP
@@ -52,10 +53,15 @@ namespace Core.XP
             return LEVEL_THRESHOLDS[GetLevel()] - GetXP();
         }
 
+        /// <summary>
+        /// Saves the award and tells the XP bar.
+        /// </summary>
         public void GiveXP(int xp)
         {
+            bool levelUp = WillLevelUp(xp);
             int total = System.Math.Min(GetXP() + xp, LEVEL_THRESHOLDS[LEVEL_THRESHOLDS.Length - 1]);
             SaveDataManager.SetInt(KEY_XP, total);
+            XPSystemEvents.SendXPGiven(xp, levelUp);
         }
 
         private static int GetLevelForXP(int xp)
