@@ -132,9 +132,7 @@ public class BossHand : BaseBehaviour
                 // Gets valid targets that are below the target height, but above the bottom of the screen
                 Shape target = GetShape(targetHeightWorld);
 
-                // GetShape picks independently each time, so one block can appear twice. IndexOf
-                // in OnReachedTarget then finds the first entry not yet cleared.
-                if (target != null)
+                if (target != null && !m_targets.Contains(target))
                 {
                     m_targets.Add(target);
                 }

@@ -348,6 +348,8 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         m_shareMomentCheck.Init();
         m_shapesPoppedCount = 0;
         m_gotFinalScreenShot = false;
+        m_helperCupUsed = false;
+        m_challengeSpountBallsTaken = false;
         MonoSingleton<PowerUps>.Instance.Configure(arena, this, m_powerUpTimer);
         m_powerUpTimer.ShowPowerUpPanel(false);
 
@@ -1502,13 +1504,14 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
     }
 
     /// <summary>
-    /// Difficulty tracking counts only real challenge levels, not tutorial, AR or endless ones.
+    /// Difficulty tracking counts only real challenge levels, not tutorial, AR, endless or daily
+    /// challenge ones.
     /// </summary>
     private void MakeGameEasier()
     {
         bool currentLevelIsFTUE = MonoSingleton<LevelManager>.Instance.CurrentLevelIsFTUE();
 
-        if (!currentLevelIsFTUE && !m_isAR && !m_isEndless)
+        if (!currentLevelIsFTUE && !m_isAR && !m_isEndless && !m_isDailyChallenge)
         {
             MonoSingleton<LevelManager>.Instance.RecordFailedLevel();
         }
@@ -1518,7 +1521,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
     {
         bool currentLevelIsFTUE = MonoSingleton<LevelManager>.Instance.CurrentLevelIsFTUE();
 
-        if (!currentLevelIsFTUE && !m_isAR && !m_isEndless)
+        if (!currentLevelIsFTUE && !m_isAR && !m_isEndless && !m_isDailyChallenge)
         {
             MonoSingleton<LevelManager>.Instance.RecordWonLevel();
         }

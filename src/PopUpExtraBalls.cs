@@ -101,6 +101,7 @@ public class PopUpExtraBalls : SpillzBaseBehaviour
 
         m_onHelperCupPressedCallback = onHelperCupPressed;
         m_onExtraBallsPressedCallback = onExtraBallsPressed;
+        m_watchedVideo = false;
 
         SpillzServerObjects.SpillzGameSettings settings = SpillzGameSettingsManager.Instance.GetGameSettings();
         SpillzServerObjects.SpillzGameSettings.PopUpExtraBallsSettings extraBallsSettings = settings.popUpExtraBallsSettings;

@@ -7,7 +7,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The end panel of a challenge. It records the result in the cup's progress (saved and uploaded
 /// by ChallengesDataManager) and animates for ANIM_TIME, at the end of which the share moment
-/// callback runs.
+/// callback runs. Shown before its result (at the finish, while the balls are counted), it counts
+/// as animating until Initialise has run and its ANIM_TIME is over.
 /// </summary>
 public class ChallengeComplete : BaseBehaviour
 {
@@ -19,6 +20,7 @@ public class ChallengeComplete : BaseBehaviour
     private StarsWidget m_starsWidget = null;
 
     private float m_animTimer;
+    private bool m_initialised;
     private Action m_shareMomentCallback;
 
     /// <summary>
@@ -29,6 +31,7 @@ public class ChallengeComplete : BaseBehaviour
         string title = stars <= 0 ? "ChallengeComplete.Failed" : (isPerfect ? "ChallengeComplete.Perfect" : "ChallengeComplete.Complete");
         m_title.text = TextManager.Get(title);
         m_animTimer = ANIM_TIME;
+        m_initialised = true;
         m_shareMomentCallback = null;
 
         LevelManager levelManager = MonoSingleton<LevelManager>.Instance;
@@ -40,7 +43,20 @@ public class ChallengeComplete : BaseBehaviour
 
     public bool IsAnimating()
     {
-        return m_animTimer > 0;
+        return m_animTimer > 0 || (gameObject.activeSelf && !m_initialised);
+    }
+
+    /// <summary>
+    /// Once hidden itself (not with its screen), the panel waits for the next Initialise when it is
+    /// shown again.
+    /// </summary>
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        if (!gameObject.activeSelf)
+        {
+            m_initialised = false;
+        }
     }
 
     public void SetShareMomentCallback(Action callback)

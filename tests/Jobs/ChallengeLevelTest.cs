@@ -28,7 +28,8 @@ public class ChallengeLevelTest : JobTest
         Run("wait 2", "press GameplayScreen.OnGameOverRetryPressed", "wait 1");
         Assert.Contains("mode CHALLENGE, level 0, cup regular holds 30 balls, 3 shapes", Show());
 
-        Run("trigger Finish Cup_regular", "wait 2.9");
+        // Quit and retry wait while the balls are counted.
+        Run("trigger Finish Cup_regular", "wait 1", "press GameplayScreen.OnGameOverQuitPressed", "press GameplayScreen.OnGameOverRetryPressed", "wait 1.8");
         Assert.DoesNotContain("Level complete", Show());
         Run("wait 0.2");
         Assert.Contains("m_title: Level complete!", Show());

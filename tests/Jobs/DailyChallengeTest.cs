@@ -1,3 +1,4 @@
+using Core.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -30,7 +31,9 @@ public class DailyChallengeTest : JobTest
         Run("press DailyChallengeEnd.OnHistoryPressed", "wait 1");
         Assert.Contains("m_top5: 1", Commands.Show());
 
+        // Leaving it counts neither as a won nor as a lost level for the difficulty.
         Run("press PopupDailyChallengeHistory.ClosePopup", "press DailyChallengeEnd.OnContinuePressed", "wait 1");
+        Assert.Equal(0, SaveDataManager.GetInt("win_lose_count_", 0));
         string start = Commands.Show();
         Assert.Contains("[StartScreen(Clone)]", start);
         Assert.DoesNotContain("PopUpDailyChallenge", start);

@@ -24,6 +24,17 @@ public class ExtraBallsTest : JobTest
         string shown = Commands.Show();
         Assert.DoesNotContain("Bumper cup", shown);
         Assert.Contains("cup helper holds 30 balls", shown);
+
+        // Each new attempt reports its own cup, and spout balls only when it took them.
+        Run("trigger Cup_helper Ball exit", "trigger Finish Cup_helper", "wait 6", "press GameplayScreen.OnGameOverRetryPressed", "wait 1");
+        Run("press GameplayScreen.OnSpoutVideoButtonPressed", "wait 3");
+        m_log.Clear();
+        Run(Plays.Lose);
+        Assert.Contains(m_log, line => line.Contains("spillz_challenge_stats") && line.Contains("cup_type=regular") && line.Contains("extra_balls_taken=10"));
+        Run("press GameplayScreen.OnGameOverRetryPressed", "wait 1");
+        m_log.Clear();
+        Run(Plays.Lose);
+        Assert.Contains(m_log, line => line.Contains("spillz_challenge_stats") && line.Contains("extra_balls_taken=0"));
         Assert.Empty(EngineHost.Exceptions);
     }
 }

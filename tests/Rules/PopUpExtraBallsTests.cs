@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Core.Utils;
 using UnityEngine;
 using UnityEngine.UI;
@@ -84,5 +85,21 @@ public class PopUpExtraBallsTests : RulesTest
             extra += extraVisual.activeSelf ? 1 : 0;
         }
         Assert.InRange(extra, 70, 130);
+    }
+
+    [Fact]
+    public void AnOfferDeclinedAfterAWatchedOneIsSentAsDeclined()
+    {
+        List<string> log = new List<string>();
+        EngineHost.Log = log.Add;
+        PopUpExtraBalls popUp = BuildPopUp(false, true, 0, 5);
+        SetPlays(0);
+
+        popUp.TryShowPopUp(LEVEL, () => { }, null);
+        popUp.OnHelperCupPressed();
+        EngineHost.Step();
+        popUp.TryShowPopUp(LEVEL, () => { }, null);
+        popUp.NoThanks();
+        Assert.Equal(new[] { "{choice=watch_vid}", "{choice=no_thanks}" }, log.Where(line => line.Contains("helper_cup_popup")).Select(line => line.Substring(line.IndexOf('{'))));
     }
 }
