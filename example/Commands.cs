@@ -183,6 +183,13 @@ public static class Commands
 				text.Append(", cup " + cup.Identifier + " holds " + cup.GetNumBallsInCup() + " balls");
 			}
 			text.Append(", " + EngineHost.LiveObjects().Count(g => g.activeInHierarchy && g.GetComponent<Shape>() != null) + " shapes");
+			// Where the difficulty level applies: the balls' bounciness and the cup's centre of mass.
+			Ball ball = EngineHost.LiveObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Ball>()).FirstOrDefault(b => b != null);
+			if (cup != null && ball != null && ball.GetComponent<Collider2D>().sharedMaterial != null)
+			{
+				text.Append(", balls bounce " + ball.GetComponent<Collider2D>().sharedMaterial.bounciness.ToString(CultureInfo.InvariantCulture)
+					+ ", cup centre of mass y " + cup.GetComponent<Rigidbody2D>().centerOfMass.y.ToString(CultureInfo.InvariantCulture));
+			}
 		}
 		return text.ToString();
 	}

@@ -1,3 +1,4 @@
+using SpillzServerObjects;
 using UnityEngine;
 
 /// <summary>
@@ -5,6 +6,20 @@ using UnityEngine;
 /// </summary>
 public class Ball : MonoBehaviour
 {
+    /// <summary>
+    /// The difficulty level in force (Cup.GetDifficulty) gives the ball its bounciness.
+    /// </summary>
+    void Start()
+    {
+        SpillzGameSettings.DifficultySettings.SingleDifficultySetting difficulty = Cup.GetDifficulty();
+        if (difficulty != null)
+        {
+            PhysicsMaterial2D material = new PhysicsMaterial2D();
+            material.bounciness = difficulty.bounciness;
+            GetComponent<Collider2D>().sharedMaterial = material;
+        }
+    }
+
     /// <summary>
     /// Changes the ball's velocity by the given amount at once, whatever its mass.
     /// </summary>

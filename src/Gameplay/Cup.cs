@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Core.Utils;
+using SpillzServerObjects;
 using UnityEngine;
 
 /// <summary>
@@ -39,6 +40,36 @@ public class Cup : BaseBehaviour
     public void Configure(Transform spawnPoint)
     {
         GetBallSpawner().Configure(spawnPoint);
+    }
+
+    /// <summary>
+    /// The entry of the difficulty level in force: in challenge levels, and in endless when the
+    /// settings use the challenge difficulty there too; null in other modes.
+    /// </summary>
+    public static SpillzGameSettings.DifficultySettings.SingleDifficultySetting GetDifficulty()
+    {
+        LevelManager levelManager = MonoSingleton<LevelManager>.Instance;
+        SpillzGameSettings.DifficultySettings settings = SpillzGameSettingsManager.Instance.GetGameSettings().difficultySettings;
+        if (levelManager.GetGameMode() == LevelManager.GameMode.CHALLENGE || (levelManager.IsCurrentLevelEndless() && settings.difficultyUseChallengeSettingsInEndless))
+        {
+            return settings.difficultyLevels[levelManager.CurrentDifficultyLevel()];
+        }
+
+        return null;
+    }
+
+    /// <summary>
+    /// Run once the play's mode is set: the difficulty level in force moves the centre of mass
+    /// along y by its centreOfGravity.
+    /// </summary>
+    protected override void Start()
+    {
+        base.Start();
+        SpillzGameSettings.DifficultySettings.SingleDifficultySetting difficulty = GetDifficulty();
+        if (difficulty != null)
+        {
+            GetComponent<Rigidbody2D>().centerOfMass = new Vector2(0f, difficulty.centreOfGravity);
+        }
     }
 
     public BallSpawner GetBallSpawner()

@@ -3,11 +3,28 @@ using SpillzServerObjects;
 using UnityEngine;
 
 /// <summary>
-/// A level prefab: its shapes, the finish, the place the cup starts, and on boss levels the hand
-/// that taps blocks. Configure applies the level's server settings.
+/// A level prefab: its shapes, the finish, the place the cup starts, its fans, and on boss levels
+/// the hand that taps blocks. Configure applies the level's server settings and starts the fans.
 /// </summary>
 public class Level : BaseBehaviour
 {
+    /// <summary>
+    /// A fan of the level and what it runs with: its pushes on a ball outside the cup, a ball in
+    /// the cup and the cup (at the screen's left edge, and the drop-off at its right edge), and
+    /// how long it blows and rests.
+    /// </summary>
+    [System.Serializable]
+    public class FanSettings
+    {
+        public FanWidget fan;
+        public Vector2 forceBall;
+        public Vector2 forceBallInCup;
+        public Vector2 forceCup;
+        public Vector2 forceCupDropOff;
+        public float onTime;
+        public float offTime;
+    }
+
     [SerializeField]
     protected Transform m_cupContainer;
 
@@ -23,6 +40,9 @@ public class Level : BaseBehaviour
     /// </summary>
     [SerializeField]
     protected int[] m_starRequirement;
+
+    [SerializeField]
+    protected FanSettings[] m_fans = new FanSettings[0];
 
     protected SpillzGameSettings m_gameSettings;
     protected SpillzLevel m_settings;
@@ -46,6 +66,11 @@ public class Level : BaseBehaviour
         if (m_bossHand != null)
         {
             m_bossHand.gameObject.SetActive(IsBossLevel());
+        }
+
+        foreach (FanSettings fan in m_fans)
+        {
+            fan.fan.Initialise(fan.forceBall, fan.forceBallInCup, fan.forceCup, fan.forceCupDropOff, fan.onTime, fan.offTime);
         }
     }
 

@@ -263,11 +263,13 @@ namespace UnityEngine
 		[SerializeField] internal float m_gravityScale = 1f;
 		[SerializeField] internal bool m_isKinematic;
 		[SerializeField] internal Vector2 m_velocity;
+		[SerializeField] internal Vector2 m_centerOfMass;
 
 		public float mass { get { return m_mass; } set { m_mass = value; } }
 		public float gravityScale { get { return m_gravityScale; } set { m_gravityScale = value; } }
 		public bool isKinematic { get { return m_isKinematic; } set { m_isKinematic = value; } }
 		public Vector2 velocity { get { return m_velocity; } set { m_velocity = value; } }
+		public Vector2 centerOfMass { get { return m_centerOfMass; } set { m_centerOfMass = value; } }
 		public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
 
 		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
@@ -308,11 +310,18 @@ namespace UnityEngine
 		public PhysicMaterial material { get { return m_material; } set { m_material = value; } }
 	}
 
+	public sealed class PhysicsMaterial2D : Object
+	{
+		public float bounciness { get; set; }
+	}
+
 	public class Collider2D : Behaviour
 	{
 		[SerializeField] internal bool m_isTrigger;
+		[SerializeField] internal PhysicsMaterial2D m_sharedMaterial;
 
 		public bool isTrigger { get { return m_isTrigger; } set { m_isTrigger = value; } }
+		public PhysicsMaterial2D sharedMaterial { get { return m_sharedMaterial; } set { m_sharedMaterial = value; } }
 	}
 
 	public sealed class CircleCollider2D : Collider2D

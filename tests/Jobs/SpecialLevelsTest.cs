@@ -40,9 +40,18 @@ public class SpecialLevelsTest : JobTest
         Run("touch ExplodingShape", "trigger ExplosionVFX(Clone) Shape1 stay");
         Assert.True(Object.FindObjectOfType<ExplosionVFX>() != null);
         Assert.True(GameObject.Find("Shape1").GetComponent<Rigidbody2D>().velocity.y > 0);
-        Run("press FanWidget.Initialise 0,5 0,1 1,0 0,0 2 1", "trigger Fan Ball", "wait 1.2");
+        // The level started its fan: it pushes the balls in its trigger up until its loop ends, rests
+        // for its off time (1 s) and blows again.
+        Run("trigger Fan Ball", "wait 1.2");
         Assert.Null(Object.FindObjectOfType<ExplosionVFX>());
-        Assert.True(GameObject.Find("Ball(Clone)").GetComponent<Rigidbody2D>().velocity.y > 0);
+        Rigidbody2D ball = GameObject.Find("Ball(Clone)").GetComponent<Rigidbody2D>();
+        Assert.True(ball.velocity.y > 0);
+        Run("press FanWidget.AnimEventFanLoopEnd", "wait 0.3");
+        float resting = ball.velocity.y;
+        Run("wait 0.5");
+        Assert.Equal(resting, ball.velocity.y);
+        Run("wait 0.5");
+        Assert.True(ball.velocity.y > resting);
         FinishLevel();
 
         // Level 8 is past the configured list: generated from blocks, and untimed after the timed

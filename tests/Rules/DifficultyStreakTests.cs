@@ -1,8 +1,11 @@
+using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// LevelManager.RecordWonLevel / RecordFailedLevel: a streak of difficultyMinWinCount wins or
-/// difficultyMinLoseCount losses moves the difficulty by its step, clamped to the levels.
+/// difficultyMinLoseCount losses moves the difficulty by its step, clamped to the levels. The level
+/// in force shapes the balls and the cup of challenge levels, and of endless when the settings
+/// say so.
 /// </summary>
 public class DifficultyStreakTests : RulesTest
 {
@@ -42,5 +45,28 @@ public class DifficultyStreakTests : RulesTest
             actual += levelManager.CurrentDifficultyLevel();
         }
         Assert.Equal(expected, actual);
+    }
+
+    [Theory]
+    [InlineData(LevelManager.GameMode.ENDLESS, true, true)]
+    [InlineData(LevelManager.GameMode.ENDLESS, false, false)]
+    [InlineData(LevelManager.GameMode.DAILY_CHALLENGE, true, false)]
+    public void TheLevelInForceShapesBallsAndCupOutsideChallengesOnlyInEndlessWhenSet(LevelManager.GameMode mode, bool useInEndless, bool shaped)
+    {
+        ApplySettings(@"{ ""difficultySettings"": {
+            ""difficultyLevels"": [ { ""bounciness"": 0.5, ""centreOfGravity"": -0.2 }, { ""bounciness"": 1.5, ""centreOfGravity"": 0.3 } ],
+            ""difficultyLevelDefault"": 1,
+            ""difficultyUseChallengeSettingsInEndless"": " + (useInEndless ? "true" : "false") + " } }");
+        LevelManager.Instance.SetGameMode(mode);
+        GameObject cup = new GameObject("Cup");
+        Rigidbody2D cupBody = cup.AddComponent<Rigidbody2D>();
+        cup.AddComponent<Cup>();
+        GameObject ball = new GameObject("Ball");
+        Collider2D ballCollider = ball.AddComponent<CircleCollider2D>();
+        ball.AddComponent<Ball>();
+        EngineHost.Step();
+
+        Assert.Equal(shaped ? 1.5f : (float?)null, ballCollider.sharedMaterial?.bounciness);
+        Assert.Equal(shaped ? new Vector2(0f, 0.3f) : Vector2.zero, cupBody.centerOfMass);
     }
 }
