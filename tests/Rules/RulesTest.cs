@@ -7,7 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// Each rules test starts from a fresh engine, empty save data, an empty server store and the
-/// default game settings (the settings manager and the server connection outlive a reset).
+/// default game settings (the settings manager outlives a reset; the server connection and its
+/// cache start afresh, so no answer of an earlier test is served from the cache).
 /// </summary>
 public abstract class RulesTest : IDisposable
 {
@@ -17,6 +18,7 @@ public abstract class RulesTest : IDisposable
         LocalGameServer.StorePath = Path.Combine(Path.GetTempPath(), "rules-store-" + Guid.NewGuid().ToString("N") + ".json");
         // Kept in a static like the other managers; a new one reads the (now empty) save data.
         typeof(SpillzSaveManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(SpillzServer).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         ApplySettings("{}");
     }
 
