@@ -260,9 +260,21 @@ namespace UnityEngine
 			}
 		}
 
+		// A template is an asset: as Unity does, destroying it logs an error and keeps it.
+		private static bool RefuseAsset(Object obj)
+		{
+			GameObject go = obj as GameObject ?? (obj as Component)?.m_gameObject;
+			if (go == null || !go.m_template)
+			{
+				return false;
+			}
+			Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+			return true;
+		}
+
 		internal static void DeferDestroy(Object obj, float delay)
 		{
-			if (!ReferenceEquals(obj, null))
+			if (!ReferenceEquals(obj, null) && !RefuseAsset(obj))
 			{
 				s_pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.s_time + delay));
 			}
@@ -270,7 +282,7 @@ namespace UnityEngine
 
 		internal static void DestroyNow(Object obj)
 		{
-			if (ReferenceEquals(obj, null) || obj.m_destroyed)
+			if (ReferenceEquals(obj, null) || obj.m_destroyed || RefuseAsset(obj))
 			{
 				return;
 			}

@@ -3,12 +3,12 @@ using Xunit;
 
 /// <summary>
 /// Job 11: the fifth completed challenge asks for a rating (the rate-app rule); the map shows the
-/// popup; a low rating leads to the feedback e-mail and stops the asking.
+/// popup; a low rating leads to the feedback e-mail, and the 15th win asks again on a whole map.
 /// </summary>
 public class RateUsTest : JobTest
 {
     [Fact]
-    public void TheFifthWinAsksForARatingAndALowOneLeadsToFeedback()
+    public void TheFifthWinAsksForARatingALowOneLeadsToFeedbackAndTheFifteenthAsksAgain()
     {
         PastTutorial();
         PlayerPrefs.SetInt(GameplayScreen.CHALLENGES_BEATEN_KEY, 4);
@@ -24,6 +24,14 @@ public class RateUsTest : JobTest
         Run("press RateUsPopUpSpillz.OnConfirmPressed", "wait 1");
         Assert.Contains(m_log, line => line.StartsWith("OpenURL mailto:"));
         Assert.DoesNotContain("RateUsPopUp", Commands.Show());
+
+        // Closing the popup removed its copies only: the map's template makes the next one.
+        PlayerPrefs.SetInt(GameplayScreen.CHALLENGES_BEATEN_KEY, 14);
+        StartLevel(21);
+        Run(Plays.Win);
+        Run(Plays.QuitAfterWin);
+        Assert.Contains("[RateUsPopUp(Clone)]", Commands.Show());
+        Assert.Contains("m_uiZoneName: Zone 1", Commands.Show());
         Assert.Empty(EngineHost.Exceptions);
     }
 }
