@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Metadata;
+using System.Reflection.Metadata.Ecma335;
 using System.Text;
 using UnityEngine;
 
@@ -103,8 +106,13 @@ public static class Commands
 			typeName = typeName.Substring(0, typeName.IndexOf('#'));
 		}
 		Type type = s_game.GetTypes().First(t => t.Name == typeName || t.FullName == typeName);
+		// The stand-ins under stubs/ are not the game's: only their public members are the host's to call.
 		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-			.First(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
+			.FirstOrDefault(m => m.Name == methodName && (m.IsPublic || !StandIn(m)) && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
+		if (method == null)
+		{
+			throw new ArgumentException(typeName + " has no " + methodName + " that press may call");
+		}
 		// A static method is the device or system reporting in (the back button, a permission answer).
 		Component component = method.IsStatic ? null : EngineHost.LiveObjects()
 			.Where(go => go.transform.parent == null && go.activeInHierarchy)
@@ -124,6 +132,18 @@ public static class Commands
 		method.Invoke(component, values);
 		EngineHost.Step();
 		return "pressed " + typeAndMethod;
+	}
+
+	static MetadataReader s_sources;
+
+	/// <summary>
+	/// Whether the method's source lies under stubs/, as the game's symbols (Game.pdb) record it.
+	/// </summary>
+	static bool StandIn(MethodInfo method)
+	{
+		s_sources = s_sources ?? MetadataReaderProvider.FromPortablePdbStream(File.OpenRead(Path.ChangeExtension(s_game.Location, ".pdb"))).GetMetadataReader();
+		DocumentHandle document = s_sources.GetMethodDebugInformation(MetadataTokens.MethodDefinitionHandle(method.MetadataToken)).Document;
+		return document.IsNil || s_sources.GetString(s_sources.GetDocument(document).Name).Replace('\\', '/').Contains("/stubs/");
 	}
 
 	static object Convert(string text, Type type)

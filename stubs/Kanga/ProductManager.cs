@@ -14,9 +14,9 @@ namespace Kanga.Market
         }
 
         /// <summary>
-        /// For tests only: nothing in the game calls it.
+        /// For tests only: visible to the test assembly alone, nothing in the game calls it.
         /// </summary>
-        public void SetNoAdsPurchasedForTest(bool purchased)
+        internal void SetNoAdsPurchasedForTest(bool purchased)
         {
             m_noAdsPurchased = purchased;
         }

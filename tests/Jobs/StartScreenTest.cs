@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,8 @@ public class StartScreenTest : JobTest
         Run("press StartScreen.OnSettingsPressed", "press StartScreen.OnNoAdsPressed", "press StartScreen.OnRankingPressed", "press StartScreen.OnRateUsPressed");
         Assert.Contains("Title: No ads\n  Title: Settings\n  Title: Ranking", Show());
         Assert.Contains(m_log, line => line.StartsWith("OpenURL market://"));
+        // No-ads is bought in the store alone: press reaches no stand-in's test setter.
+        Assert.Throws<ArgumentException>(() => Run("press ProductManager.SetNoAdsPurchasedForTest true"));
 
         // The back button sends the game to the background when nothing covers the screen.
         Run("press GeneralEvents.SendSystemBackPressed");
