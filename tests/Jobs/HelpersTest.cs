@@ -21,8 +21,12 @@ public class HelpersTest : JobTest
         Assert.Contains(m_log, line => line.StartsWith("[SignIn]"));
         Assert.False(FullScreenLoading.Instance.IsActive());
 
+        // The customise screen's list scrolls to a place the game names.
+        Run("press StartScreen.OnChallengesPressed", "wait 1", "press ChallengeMapScreen.OnFooterPreseed", "wait 1", "press ScrollViewHelpers.ScrollToPositionY 500", "wait 0.5");
+        Assert.Equal(500f, GameObject.Find("Content").transform.localPosition.y);
+        Run("press CustomiseScreen.OnBackPressed", "wait 1");
+
         // A tapped shape buzzes and leaves an effect that removes itself; buttons pick their buzz.
-        Run("press StartScreen.OnChallengesPressed", "wait 1");
         StartLevel(21);
         m_log.Clear();
         Run("touch Shape1", "press HapticTrigger.TriggerLightImpactHapticFeedback HEAVY_IMPACT", "press HapticTrigger.TriggerHapticNotification SUCCESS");
