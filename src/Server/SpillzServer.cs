@@ -114,7 +114,7 @@ public class SpillzServer
         if (request.hitCacheSearch != null && cacheCallback != null && m_cache.TryGetValue(key, out cached)
             && (cacheTimeOut <= 0 || now - cached.time <= cacheTimeOut))
         {
-            cacheCallback(new ResponseObjectHandler { request = request, data = JsonNode.Parse(cached.json), fromCache = true });
+            cacheCallback(new ResponseObjectHandler { request = request, data = JsonNode.Parse(cached.json) });
         }
 
         string body = request.method == Request.Methods.PUT ? JsonSerializer.Serialize(request.requestData.args) : null;

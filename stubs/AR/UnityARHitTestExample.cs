@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // Stand-in for the AR plugin's hit test sample on the AR arena. There is no AR device: the host
-// reports the surface (SurfaceFound, SurfaceLost) and the player's tap on it (TapSurface), and
+// reports the surface found (SurfaceFound) and the player's tap on it (TapSurface), and
 // this raises the game's AREvents as the sample's surface tracking would.
 public class UnityARHitTestExample : MonoBehaviour
 {
@@ -17,12 +17,6 @@ public class UnityARHitTestExample : MonoBehaviour
     {
         m_surfaceFound = true;
         AREvents.SendSurfaceDetected();
-    }
-
-    public void SurfaceLost()
-    {
-        m_surfaceFound = false;
-        AREvents.SendSurfaceLost();
     }
 
     /// <summary>

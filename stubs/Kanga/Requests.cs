@@ -76,7 +76,6 @@ namespace KangaRequests
     {
         public Request request;
         public JsonNode data;
-        public bool fromCache;
 
         public T GetServerObject<T>() where T : ServerObjectBase, new()
         {

@@ -60,7 +60,6 @@ namespace UnityEngine
 
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(c => c.m_owner == this && c.m_routine == routine); }
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(c => c == routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(c => c.m_owner == this); }
 	}
 
 	// The frame loop and the object registry behind EngineHost.

@@ -44,13 +44,10 @@ namespace UnityEngine
 	{
 		internal static Camera s_current;
 		[SerializeField] internal float m_orthographicSize = 5f;
-		[SerializeField] internal bool m_orthographic = true;
 
 		public float orthographicSize { get { return m_orthographicSize; } set { m_orthographicSize = value; } }
-		public bool orthographic { get { return m_orthographic; } set { m_orthographic = value; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
-		public static Camera current { get { return s_current; } }
 		public static void SetupCurrent(Camera cur) { s_current = cur; }
 
 		// The enabled camera tagged MainCamera, else the current one, else the first enabled one.
@@ -61,7 +58,7 @@ namespace UnityEngine
 				Camera first = null;
 				foreach (Camera camera in Object.FindObjectsOfType<Camera>())
 				{
-					if (camera.enabled && camera.CompareTag("MainCamera"))
+					if (camera.enabled && camera.tag == "MainCamera")
 					{
 						return camera;
 					}
@@ -101,10 +98,8 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		internal string m_name;
-		internal float m_normalizedTime;
 
 		public bool IsName(string name) { return m_name == name; }
-		public float normalizedTime { get { return m_normalizedTime; } }
 	}
 
 	// Keeps the state played and the parameters set; plays nothing.
@@ -112,34 +107,24 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, object> m_parameters = new Dictionary<string, object>();
 		private string m_state;
-		private float m_normalizedTime;
 		[SerializeField] internal float m_speed = 1f;
 
 		public float speed { get { return m_speed; } set { m_speed = value; } }
 
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 
-		public void Play(string stateName, int layer, float normalizedTime)
-		{
-			m_state = stateName;
-			m_normalizedTime = normalizedTime;
-		}
+		public void Play(string stateName, int layer, float normalizedTime) { m_state = stateName; }
 
 		public void PlayInFixedTime(string stateName) { Play(stateName, -1, 0f); }
-		public void PlayInFixedTime(string stateName, int layer) { Play(stateName, layer, 0f); }
 		public void PlayInFixedTime(string stateName, int layer, float fixedTime) { Play(stateName, layer, fixedTime); }
 		public void StopPlayback() { m_state = null; }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo { m_name = m_state, m_normalizedTime = m_normalizedTime };
+			return new AnimatorStateInfo { m_name = m_state };
 		}
 
-		public void SetTrigger(string name) { m_parameters[name] = true; }
-		public void ResetTrigger(string name) { m_parameters[name] = false; }
 		public void SetBool(string name, bool value) { m_parameters[name] = value; }
-		public bool GetBool(string name) { return m_parameters.TryGetValue(name, out object v) && v is bool b && b; }
 	}
 
 	// Plays from activation (play on awake) or Play(): alive for duration + start lifetime seconds, unless looping.
@@ -165,16 +150,7 @@ namespace UnityEngine
 			public MinMaxCurve rateOverTime { get { return m_system.m_rateOverTime; } set { m_system.m_rateOverTime = value.constant; } }
 		}
 
-		public struct MainModule
-		{
-			internal ParticleSystem m_system;
-			public float duration { get { return m_system.m_duration; } set { m_system.m_duration = value; } }
-			public bool loop { get { return m_system.m_loop; } set { m_system.m_loop = value; } }
-		}
-
 		public EmissionModule emission { get { return new EmissionModule { m_system = this }; } }
-		public MainModule main { get { return new MainModule { m_system = this }; } }
-		public bool isPlaying { get { return m_playing && (m_loop || Time.time - m_startTime < m_duration); } }
 
 		public void Play()
 		{
@@ -182,7 +158,6 @@ namespace UnityEngine
 			m_startTime = Time.time;
 		}
 
-		public void Stop() { m_playing = false; }
 		public bool IsAlive() { return m_playing && (m_loop || Time.time - m_startTime < m_duration + m_startLifetime); }
 
 		internal override void OnActivated() { Play(); }
@@ -227,29 +202,23 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		[SerializeField] internal Shader m_shader;
 		[SerializeField] internal bool m_enableInstancing;
 		private readonly Dictionary<string, object> m_properties = new Dictionary<string, object>();
 
-		public Material(Shader shader) { m_shader = shader; name = shader != null ? shader.name : ""; }
+		public Material(Shader shader) { name = shader != null ? shader.name : ""; }
 
 		private Material() { }
 
-		public Shader shader { get { return m_shader; } set { m_shader = value; } }
 		public bool enableInstancing { get { return m_enableInstancing; } set { m_enableInstancing = value; } }
 		public void SetFloat(string name, float value) { m_properties[name] = value; }
-		public float GetFloat(string name) { return m_properties.TryGetValue(name, out object v) && v is float f ? f : 0f; }
 		public void SetTexture(string name, Texture value) { m_properties[name] = value; }
-		public Texture GetTexture(string name) { return m_properties.TryGetValue(name, out object v) ? v as Texture : null; }
 	}
 
 	public class Renderer : Component
 	{
 		[SerializeField] internal bool m_enabled = true;
-		[SerializeField] internal Material m_material;
 
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-		public Material material { get { return m_material; } set { m_material = value; } }
 	}
 
 	public sealed class MeshRenderer : Renderer { }
@@ -260,12 +229,10 @@ namespace UnityEngine
 	public sealed class Rigidbody2D : Component
 	{
 		[SerializeField] internal float m_mass = 1f;
-		[SerializeField] internal float m_gravityScale = 1f;
 		[SerializeField] internal bool m_isKinematic;
 		[SerializeField] internal Vector2 m_velocity;
 
 		public float mass { get { return m_mass; } set { m_mass = value; } }
-		public float gravityScale { get { return m_gravityScale; } set { m_gravityScale = value; } }
 		public bool isKinematic { get { return m_isKinematic; } set { m_isKinematic = value; } }
 		public Vector2 velocity { get { return m_velocity; } set { m_velocity = value; } }
 		public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
@@ -281,59 +248,32 @@ namespace UnityEngine
 		public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode = ForceMode2D.Force) { AddForce(force, mode); }
 	}
 
-	public sealed class Rigidbody : Component
-	{
-		[SerializeField] internal float m_mass = 1f;
-		[SerializeField] internal bool m_isKinematic;
-		[SerializeField] internal Vector3 m_velocity;
+	public sealed class Rigidbody : Component { }
 
-		public float mass { get { return m_mass; } set { m_mass = value; } }
-		public bool isKinematic { get { return m_isKinematic; } set { m_isKinematic = value; } }
-		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; } }
-	}
-
-	public sealed class PhysicMaterial : Object
-	{
-		public float bounciness { get; set; }
-	}
+	public sealed class PhysicMaterial : Object { }
 
 	public class Collider : Component
 	{
-		[SerializeField] internal bool m_enabled = true;
-		[SerializeField] internal bool m_isTrigger;
 		[SerializeField] internal PhysicMaterial m_material;
 
-		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-		public bool isTrigger { get { return m_isTrigger; } set { m_isTrigger = value; } }
 		public PhysicMaterial material { get { return m_material; } set { m_material = value; } }
 	}
 
-	public class Collider2D : Behaviour
-	{
-		[SerializeField] internal bool m_isTrigger;
+	public class Collider2D : Behaviour { }
 
-		public bool isTrigger { get { return m_isTrigger; } set { m_isTrigger = value; } }
-	}
+	public sealed class CircleCollider2D : Collider2D { }
 
-	public sealed class CircleCollider2D : Collider2D
-	{
-		[SerializeField] internal float m_radius = 0.5f;
-		public float radius { get { return m_radius; } set { m_radius = value; } }
-	}
-
-	// The host builds these to deliver collision messages (the public constructors are not Unity API).
+	// What a collision message carries; the example's host delivers none.
 	public class Collision
 	{
-		public Collision(GameObject gameObject, Vector3 relativeVelocity) { this.gameObject = gameObject; this.relativeVelocity = relativeVelocity; }
-		public GameObject gameObject { get; private set; }
-		public Vector3 relativeVelocity { get; private set; }
+		public GameObject gameObject { get; }
+		public Vector3 relativeVelocity { get; }
 	}
 
 	public class Collision2D
 	{
-		public Collision2D(GameObject gameObject, Vector2 relativeVelocity) { this.gameObject = gameObject; this.relativeVelocity = relativeVelocity; }
-		public GameObject gameObject { get; private set; }
-		public Vector2 relativeVelocity { get; private set; }
+		public GameObject gameObject { get; }
+		public Vector2 relativeVelocity { get; }
 	}
 
 	// Keeps its volume; sounds nothing.
@@ -349,15 +289,8 @@ namespace UnityEngine
 	{
 		private readonly string m_name;
 
-		public AndroidJavaObject(string className, params object[] args)
-		{
-			m_name = className;
-			EngineHost.Log("Android: new " + className + "(" + string.Join(", ", args) + ")");
-		}
-
 		internal AndroidJavaObject(string name, bool quiet) { m_name = name; }
 
-		public void Call(string methodName, params object[] args) { Log(methodName, args); }
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { Log(methodName, args); return Answer<ReturnType>(methodName); }
 		public FieldType GetStatic<FieldType>(string fieldName) { EngineHost.Log("Android: " + m_name + "." + fieldName); return Answer<FieldType>(fieldName); }
 
@@ -377,14 +310,6 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
-	{
-		public string name { get; internal set; }
-	}
-
-	// One scene, the host's.
-	public static class SceneManager
-	{
-		public static Scene GetActiveScene() { return new Scene { name = "Main" }; }
-	}
+	// One scene, the host's: nothing of it is called (BossHand only names the namespace).
+	public static class SceneManager { }
 }

@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Time
 	{
@@ -23,12 +23,10 @@ namespace UnityEngine
 
 		public static float time { get { return s_time; } }
 		public static float timeSinceLevelLoad { get { return s_time; } }
-		public static float unscaledTime { get { return s_unscaledTime; } }
 		public static float deltaTime { get { return s_inFixedUpdate ? fixedDeltaTime : s_deltaTime; } }
 		public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static int frameCount { get { return Engine.s_frame; } }
 
 		internal static void Reset()
 		{
@@ -41,13 +39,12 @@ namespace UnityEngine
 	// The mouse (button 0) only; a press or release set by the host shows for one frame.
 	public static class Input
 	{
-		private static bool s_held, s_down, s_up, s_pendingDown, s_pendingUp;
+		private static bool s_down, s_up, s_pendingDown, s_pendingUp;
 		private static Vector3 s_position, s_pendingPosition;
 
 		public static Vector3 mousePosition { get { return s_position; } }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && s_up; }
-		public static bool GetMouseButton(int button) { return button == 0 && (s_held || s_down); }
 
 		internal static void Press(Vector3 position, bool down)
 		{
@@ -76,11 +73,6 @@ namespace UnityEngine
 			}
 			s_down = s_pendingDown;
 			s_up = s_pendingUp;
-			s_held = s_pendingDown || s_held && !s_pendingUp;
-			if (s_pendingDown && s_pendingUp)
-			{
-				s_held = false;
-			}
 			s_pendingDown = s_pendingUp = false;
 		}
 
@@ -88,7 +80,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			s_held = s_down = s_up = s_pendingDown = s_pendingUp = false;
+			s_down = s_up = s_pendingDown = s_pendingUp = false;
 			s_position = s_pendingPosition = Vector3.zero;
 		}
 	}
@@ -112,18 +104,16 @@ namespace UnityEngine
 
 	}
 
-	// Kept in memory, and in a JSON file ({"ints":{},"floats":{},"strings":{}}) when the host names one.
+	// Kept in memory, and in a JSON file ({"ints":{},"strings":{}}) when the host names one.
 	public static class PlayerPrefs
 	{
 		internal static string s_file;
 		private static Dictionary<string, int> s_ints = new Dictionary<string, int>();
-		private static Dictionary<string, float> s_floats = new Dictionary<string, float>();
 		private static Dictionary<string, string> s_strings = new Dictionary<string, string>();
 
 		private class Store
 		{
 			public Dictionary<string, int> ints { get; set; }
-			public Dictionary<string, float> floats { get; set; }
 			public Dictionary<string, string> strings { get; set; }
 		}
 
@@ -131,7 +121,6 @@ namespace UnityEngine
 		{
 			s_file = null;
 			s_ints.Clear();
-			s_floats.Clear();
 			s_strings.Clear();
 		}
 
@@ -143,25 +132,18 @@ namespace UnityEngine
 			{
 				Store store = JsonSerializer.Deserialize<Store>(File.ReadAllText(file));
 				s_ints = store.ints ?? s_ints;
-				s_floats = store.floats ?? s_floats;
 				s_strings = store.strings ?? s_strings;
 			}
 		}
 
 		public static int GetInt(string key, int defaultValue = 0) { return s_ints.TryGetValue(key, out int v) ? v : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { return s_floats.TryGetValue(key, out float v) ? v : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return s_strings.TryGetValue(key, out string v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { Remove(key); s_ints[key] = value; Save(); }
-		public static void SetFloat(string key, float value) { Remove(key); s_floats[key] = value; Save(); }
 		public static void SetString(string key, string value) { Remove(key); s_strings[key] = value; Save(); }
-		public static bool HasKey(string key) { return s_ints.ContainsKey(key) || s_floats.ContainsKey(key) || s_strings.ContainsKey(key); }
-		public static void DeleteKey(string key) { Remove(key); Save(); }
-		public static void DeleteAll() { s_ints.Clear(); s_floats.Clear(); s_strings.Clear(); Save(); }
 
 		private static void Remove(string key)
 		{
 			s_ints.Remove(key);
-			s_floats.Remove(key);
 			s_strings.Remove(key);
 		}
 
@@ -169,7 +151,7 @@ namespace UnityEngine
 		{
 			if (s_file != null)
 			{
-				File.WriteAllText(s_file, JsonSerializer.Serialize(new Store { ints = s_ints, floats = s_floats, strings = s_strings }));
+				File.WriteAllText(s_file, JsonSerializer.Serialize(new Store { ints = s_ints, strings = s_strings }));
 			}
 		}
 	}
@@ -231,7 +213,6 @@ namespace UnityEngine
 			return result;
 		}
 
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return (T[])FindObjectsOfTypeAll(typeof(T)); }
 	}
 
 	// Public and [SerializeField] fields of serializable types, as Unity's JsonUtility writes them.
@@ -358,31 +339,21 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, string> s_hosts = new Dictionary<string, string>();
 		private static readonly HttpClient s_client = new HttpClient();
 		private readonly Task<byte[]> m_task;
-		private readonly string m_error;
 		private byte[] m_bytes;
 
+		// With no network, a malformed URL or a missing file the request fails: it has no bytes.
 		public WWW(string url)
 		{
-			this.url = url;
-			Uri uri;
-			if (EngineHost.InternetReachability == NetworkReachability.NotReachable)
+			if (EngineHost.InternetReachability == NetworkReachability.NotReachable || !Uri.TryCreate(url, UriKind.Absolute, out Uri uri))
 			{
-				m_error = "Cannot resolve destination host";
+				return;
 			}
-			else if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
-			{
-				m_error = "Malformed URL";
-			}
-			else if (s_hosts.TryGetValue(uri.Host, out string folder))
+			if (s_hosts.TryGetValue(uri.Host, out string folder))
 			{
 				string path = Path.Combine(folder, Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/'));
 				if (File.Exists(path))
 				{
 					m_bytes = File.ReadAllBytes(path);
-				}
-				else
-				{
-					m_error = "404 Not Found";
 				}
 			}
 			else
@@ -391,21 +362,8 @@ namespace UnityEngine
 			}
 		}
 
-		public string url { get; private set; }
 		public bool isDone { get { return m_task == null || m_task.IsCompleted; } }
 		public override bool keepWaiting { get { return !isDone; } }
-
-		public string error
-		{
-			get
-			{
-				if (m_task != null && m_task.IsCompleted && !m_task.IsCompletedSuccessfully)
-				{
-					return m_task.Exception?.GetBaseException().Message ?? "Request cancelled";
-				}
-				return m_error;
-			}
-		}
 
 		public byte[] bytes
 		{

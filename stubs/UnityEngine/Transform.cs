@@ -1,11 +1,10 @@
 // Stand-in for the Unity engine (not Unity): Transform and RectTransform (hierarchy, sibling order,
 // positions through the parents' position, rotation and scale, plain rect geometry; no layout).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		[SerializeField] internal Vector3 m_localPosition;
 		[SerializeField] internal Quaternion m_localRotation = Quaternion.identity;
@@ -14,7 +13,6 @@ namespace UnityEngine
 		internal readonly List<Transform> m_children = new List<Transform>();
 
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
-		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
 		public int childCount { get { return m_children.Count; } }
@@ -51,8 +49,6 @@ namespace UnityEngine
 
 		private static float Divide(float a, float b) { return b == 0f ? 0f : a / b; }
 
-		public void SetParent(Transform parent) { SetParent(parent, true); }
-
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
 			if (parent == m_parent)
@@ -86,7 +82,6 @@ namespace UnityEngine
 			Engine.OnHierarchyActiveChanged(m_gameObject, wasActive);
 		}
 
-		public Transform GetChild(int index) { return m_children[index]; }
 		public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
@@ -118,8 +113,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public IEnumerator GetEnumerator() { return new List<Transform>(m_children).GetEnumerator(); }
 
 		// Unity turns a Transform into a RectTransform when a UI component is added.
 		internal RectTransform ReplaceWithRect()
@@ -154,13 +147,6 @@ namespace UnityEngine
 
 		public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
 		public Vector2 pivot { get { return m_pivot; } set { m_pivot = value; } }
-
-		// Anchors are not laid out: the anchored position is the local position.
-		public Vector2 anchoredPosition
-		{
-			get { return localPosition; }
-			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		}
 
 		public Rect rect
 		{

@@ -1,23 +1,5 @@
-// Stand-in for the Unity engine (not Unity): UnityEngine.UI, UnityEngine.Events and TMPro widgets.
+// Stand-in for the Unity engine (not Unity): UnityEngine.UI and TMPro widgets.
 // They keep the values set on them (text, colour, sprite, scroll velocity); nothing is drawn or laid out.
-using System.Collections.Generic;
-using UnityEngine.Events;
-
-namespace UnityEngine.Events
-{
-	public delegate void UnityAction();
-
-	public class UnityEvent
-	{
-		private readonly List<UnityAction> m_listeners = new List<UnityAction>();
-
-		public void AddListener(UnityAction call) { m_listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
-		public void RemoveAllListeners() { m_listeners.Clear(); }
-		public void Invoke() { foreach (UnityAction listener in m_listeners.ToArray()) listener(); }
-	}
-}
-
 namespace UnityEngine.UI
 {
 	[RequireComponent(typeof(RectTransform))]
@@ -46,21 +28,10 @@ namespace UnityEngine.UI
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 	}
 
-	public class Selectable : Behaviour
-	{
-		[SerializeField] internal bool m_Interactable = true;
-		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-	}
+	public class Selectable : Behaviour { }
 
-	// A click (the host's) is onClick.Invoke().
-	public class Button : Selectable
-	{
-		public class ButtonClickedEvent : UnityEvent { }
-
-		private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
-	}
+	// A click is the host's press of the button's handler.
+	public class Button : Selectable { }
 
 	[RequireComponent(typeof(RectTransform))]
 	public class ScrollRect : Behaviour
