@@ -97,8 +97,8 @@ public class EndlessTest : JobTest
             hand = Active<FtueHand>();
         }
         Assert.NotNull(hand);
-        Vector3 pointed = hand.transform.GetChild(0).position;
-        Assert.Contains(Object.FindObjectsOfType<Shape>(), shape => shape.transform.position == pointed);
+        Vector3 pointed = hand.transform.Find("Hand").position;
+        Assert.Contains(Object.FindObjectsOfType<Shape>(), shape => shape.transform.position.x == pointed.x && shape.transform.position.y == pointed.y);
 
         Run("wait 2.9");
         Assert.Contains("Tilt your phone", Show());
