@@ -156,9 +156,12 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
         // The first model's height is used for every chunk, so all models are expected to share
         // it.
         m_chunkSizeY = m_mapChunkModels[0].transform.GetComponent<RectTransform>().sizeDelta.y;
-        // The lists asked for at login are missing when that found no connection: asked for again.
+        // The lists are asked for at login; when that found no connection they are missing and are
+        // asked for again.
         if (MonoSingleton<LevelManager>.Instance.GetLevelSettings(m_isAr) == null)
+        {
             MonoSingleton<LevelManager>.Instance.RequestAllLevels();
+        }
         m_levels = MonoSingleton<LevelManager>.Instance.GetLevelSettings(m_isAr);
         m_worlds = MonoSingleton<LevelManager>.Instance.GetWorldSettings();
         // Zero when there is no world data.
