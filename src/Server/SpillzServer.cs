@@ -114,7 +114,7 @@ public class SpillzServer
         if (request.hitCacheSearch != null && cacheCallback != null && m_cache.TryGetValue(key, out cached)
             && (cacheTimeOut <= 0 || now - cached.time <= cacheTimeOut))
         {
-            cacheCallback(new ResponseObjectHandler { request = request, data = JsonNode.Parse(cached.json) });
+            cacheCallback(new ResponseObjectHandler { data = JsonNode.Parse(cached.json) });
         }
 
         string body = request.method == Request.Methods.PUT ? JsonSerializer.Serialize(request.requestData.args) : null;
@@ -159,7 +159,7 @@ public class SpillzServer
 
         if (successCallback != null)
         {
-            successCallback(new ResponseObjectHandler { request = request, data = responseData });
+            successCallback(new ResponseObjectHandler { data = responseData });
         }
     }
 

@@ -74,7 +74,6 @@ namespace KangaRequests
 
     public class ResponseObjectHandler
     {
-        public Request request;
         public JsonNode data;
 
         public T GetServerObject<T>() where T : ServerObjectBase, new()

@@ -207,8 +207,6 @@ namespace UnityEngine
 
 		public Material(Shader shader) { name = shader != null ? shader.name : ""; }
 
-		private Material() { }
-
 		public bool enableInstancing { get { return m_enableInstancing; } set { m_enableInstancing = value; } }
 		public void SetFloat(string name, float value) { m_properties[name] = value; }
 		public void SetTexture(string name, Texture value) { m_properties[name] = value; }

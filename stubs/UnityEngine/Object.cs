@@ -40,7 +40,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object exists) { return !IsNull(exists); }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && IsNull(this); }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().Name + ")"; }
 
 		public static void Destroy(Object obj) { Engine.DeferDestroy(obj, 0f); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
