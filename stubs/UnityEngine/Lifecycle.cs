@@ -67,7 +67,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> s_objects = new List<GameObject>();
 		internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-		internal static readonly List<KeyValuePair<Object, float>> s_pendingDestroys = new List<KeyValuePair<Object, float>>();
+		internal static readonly List<Object> s_pendingDestroys = new List<Object>();
 		internal static readonly Dictionary<string, Object> s_resources = new Dictionary<string, Object>();
 		internal static int s_frame;
 		private static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
@@ -271,11 +271,11 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static void DeferDestroy(Object obj, float delay)
+		internal static void DeferDestroy(Object obj)
 		{
 			if (!ReferenceEquals(obj, null) && !RefuseAsset(obj))
 			{
-				s_pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.s_time + delay));
+				s_pendingDestroys.Add(obj);
 			}
 		}
 
@@ -487,13 +487,10 @@ namespace UnityEngine
 			RunCoroutines(false);
 			Broadcast("LateUpdate");
 			RunCoroutines(true);
-			foreach (KeyValuePair<Object, float> pending in s_pendingDestroys.ToArray())
+			foreach (Object pending in s_pendingDestroys.ToArray())
 			{
-				if (pending.Value <= Time.s_time)
-				{
-					s_pendingDestroys.Remove(pending);
-					DestroyNow(pending.Key);
-				}
+				s_pendingDestroys.Remove(pending);
+				DestroyNow(pending);
 			}
 			Input.EndFrame();
 		}

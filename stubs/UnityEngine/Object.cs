@@ -41,7 +41,7 @@ namespace UnityEngine
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && IsNull(this); }
 		public override int GetHashCode() { return base.GetHashCode(); }
 
-		public static void Destroy(Object obj) { Engine.DeferDestroy(obj, 0f); }
+		public static void Destroy(Object obj) { Engine.DeferDestroy(obj); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, true); }
