@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// Surface tracking events of an AR play. The AR hit test raises them as the device finds a
-/// surface and as the player places the platform on it; no device here loses one.
+/// Surface tracking events of an AR play. The AR hit test raises them as the device finds or
+/// loses a surface and as the player places the platform on it.
 /// </summary>
 public static class AREvents
 {
@@ -15,6 +15,14 @@ public static class AREvents
         if (SurfaceDetected != null)
         {
             SurfaceDetected();
+        }
+    }
+
+    public static void SendSurfaceLost()
+    {
+        if (SurfaceLost != null)
+        {
+            SurfaceLost();
         }
     }
 

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 // Stand-in for the AR plugin's hit test sample on the AR arena. There is no AR device: the host
-// reports the surface found (SurfaceFound) and the player's tap on it (TapSurface), and
-// this raises the game's AREvents as the sample's surface tracking would.
+// reports what the device does, as it finds a surface (SurfaceFound) and loses it (SurfaceLost),
+// and the player's tap on it (TapSurface), and this raises the game's AREvents as the sample's
+// surface tracking would.
 public class UnityARHitTestExample : MonoBehaviour
 {
     private Camera m_camera;
@@ -17,6 +18,12 @@ public class UnityARHitTestExample : MonoBehaviour
     {
         m_surfaceFound = true;
         AREvents.SendSurfaceDetected();
+    }
+
+    public void SurfaceLost()
+    {
+        m_surfaceFound = false;
+        AREvents.SendSurfaceLost();
     }
 
     /// <summary>
