@@ -79,7 +79,7 @@ public class BallSpawner : BaseBehaviour
 			ballPos.y = Random.Range(-container.sizeDelta.y * 0.5f, container.sizeDelta.y * 0.5f);
 
 
-			ball.transform.position = transform.TransformPoint(transform.localPosition + ballPos);
+			ball.transform.position = transform.TransformPoint(ballPos);
 
 			if(m_spawnWithVFX)
 			{

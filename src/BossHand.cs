@@ -97,7 +97,13 @@ public class BossHand : BaseBehaviour
     private void SetActive()
     {
         m_paused = false;
-        Invoke(SetNewTargets, GetCooldown());
+        // A running DestroyTargets looks again itself when it ends, so a search is scheduled only
+        // while none runs, and once.
+        if (ReferenceEquals(m_target, null))
+        {
+            CancelInvoke(SetNewTargets);
+            Invoke(SetNewTargets, GetCooldown());
+        }
     }
 
     private void CanInteract(bool active)
@@ -219,7 +225,8 @@ public class BossHand : BaseBehaviour
     private IEnumerator DestroyTargets()
     {
         timer = 0;
-        while (m_target != null)
+        // A target destroyed before the hand reaches it still ends its move, and is passed over.
+        while (!ReferenceEquals(m_target, null))
         {
             // t = timer * m_speed reaches 1 after 1 / m_speed seconds. Lerping from the current
             // position each frame eases the hand onto a moving target.
@@ -239,7 +246,10 @@ public class BossHand : BaseBehaviour
                 yield return null;
             }
 
-            transform.position = m_target.transform.position;
+            if (m_target != null)
+            {
+                transform.position = m_target.transform.position;
+            }
 
             yield return null;
 
@@ -258,16 +268,16 @@ public class BossHand : BaseBehaviour
                 m_animator.PlayAnimation(ANIM_HANDIDLE);
             });
 
-        // m_target is cleared once tapped. It is set again only when a next target exists, which
-        // is what ends DestroyTargets on the last one.
+        // m_target is cleared once reached, and tapped if it still stands. It is set again only
+        // when a next target exists, which is what ends DestroyTargets on the last one.
         int index = m_targets.IndexOf(m_target);
 
         if (m_targets[index] != null)
         {
             m_targets[index].Tapped(true);
-            m_targets[index] = null;
-            m_target = null;
         }
+        m_targets[index] = null;
+        m_target = null;
 
         // End of the list
         if (index == m_targets.Count - 1)

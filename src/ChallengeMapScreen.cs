@@ -660,8 +660,8 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
 			{
 				// Once the top chunk falls below its clamped end position, it becomes the bottom
 				// chunk and a new top chunk is generated above it. The old bottom chunk is
-				// destroyed.
-				if (m_topChunk.transform.localPosition.y < m_chunkScreenDiff)
+				// destroyed. The last zone stays the top chunk until the scroll clamp engages.
+				if (m_topChunk.transform.localPosition.y < m_chunkScreenDiff && m_bottomLevelChunkIndex + 2 < m_levelAmmount / LEVELS_PER_CHUNK)
 				{
 					m_bottomLevelChunkIndex++;
 					DestroyChunk(m_bottomChunk);
@@ -791,6 +791,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
             m_currentCupId = selectedCupId;
             // Rebuild only on an actual cup change, since levels and stars are counted per cup.
             DeleteChunks();
+            CalculateGenericValues();
             InitialConfig();
             ConfigureLevels();
         }

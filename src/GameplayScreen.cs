@@ -1533,8 +1533,9 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
 
     /// <summary>
     /// Analytics are sent before the retry resets the ball count and continue flags they report.
-    /// The level's stars are set to 0 before the interstitial, which has OnRetryPressed as its
-    /// callback; without an interstitial the retry runs at once.
+    /// The level's stars are set to 0 and the pause menu is closed, as the pause quit closes it,
+    /// before the interstitial, which has OnRetryPressed as its callback; without an interstitial
+    /// the retry runs at once.
     /// </summary>
     public void OnPauseRetryPressed(bool quickRestart)
     {
@@ -1551,6 +1552,8 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         string categoryIdentifier = MonoSingleton<LevelManager>.Instance.GetCurrentCup().Identifier;
         int levelIndex = MonoSingleton<LevelManager>.Instance.GetCurrentLevelIndex();
         MonoSingleton<ChallengesDataManager>.Instance.SetLevelStars(categoryIdentifier, levelIndex, 0, 0, false);
+
+        OnPauseClose();
 
         if (AdsManager.Instance.TryToShowInterstitial(quickRestart ? "interstitial_quick_restart" : "interstitial_pause_retry", OnRetryPressed))
         {
@@ -1775,8 +1778,6 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
             Destroy(m_popupShareMoment.gameObject);
             m_popupShareMoment = null;
         }
-
-        IncrementGamesPlayed();
 
         // StartCoroutine fails on an inactive GameObject, so the short retry block is started only
         // while the screen is active.

@@ -76,7 +76,7 @@ public class PopUpExtraBalls : SpillzBaseBehaviour
             return true;
         }
         // How far back from first attempt are we?
-        if (levelPlayed - extraBallsSettings.attemptsBeforePopUpShows > extraBallsSettings.attemptsBeforePopUpShows
+        if (levelPlayed - extraBallsSettings.attemptsBeforePopUpShows > 0
             && (levelPlayed - extraBallsSettings.attemptsBeforePopUpShows) % extraBallsSettings.showAfterEveryXAttempts == 0)
         {
             // Repeats need showAfterEveryXAttempts to be non-zero, or the modulo throws once the

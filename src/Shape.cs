@@ -221,7 +221,7 @@ public class Shape : ArenaObject
 
         // The integer Random.Range excludes its upper bound, so the variant is 0 to 2.
         string blockHitAudio = shapeCollisionSFX[impact, Random.Range(0, 3)];
-        AudioManager.Instance.PlayOneShot(blockHitAudio, (int)GameAudioGroups.SHAPES);
+        PlaySoundWithDebounce(blockHitAudio);
     }
 
     private void PlaySoundWithDebounce(string sfxName)

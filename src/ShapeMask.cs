@@ -57,4 +57,11 @@ public class ShapeMask : BaseBehaviour
         m_image.material.SetFloat("_Repeat", m_repeat);
         m_image.material.SetFloat("_OffsetY", m_offsetY);
     }
+
+    protected override void OnDestroy()
+    {
+        // The material made in Awake is this image's own, so it goes with the image.
+        Destroy(m_image.material);
+        base.OnDestroy();
+    }
 }

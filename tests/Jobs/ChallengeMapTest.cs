@@ -84,6 +84,27 @@ public class ChallengeMapTest : JobTest
         Assert.Empty(EngineHost.Exceptions);
     }
 
+    [Fact]
+    public void ATallMapStopsAtItsLastZoneAndACupChangeFitsTheMapToThatCup()
+    {
+        PastTutorial();
+        // A map taller than a zone: the last zone's top passes its end line before the scroll stops.
+        Resources.Load<GameObject>("Prefabs/Screens/ChallengeMapScreen").transform.Find("MapContainer").GetComponent<RectTransform>().sizeDelta = new Vector2(1242f, 2400f);
+        Run("press StartScreen.OnChallengesPressed", "wait 1", "drag -1800", "wait 3");
+        Assert.Contains("m_uiZoneName: Zone 2", Show());
+        Assert.Empty(EngineHost.Exceptions);
+
+        // The beginner cup has done 45 levels, so its map goes on to 65 (20 generated past them) and
+        // opens in the third zone.
+        for (int level = 0; level < 45; level++)
+        {
+            ChallengesDataManager.Instance.SetLevelStars("beginner", level, 30, 3);
+        }
+        Run("press ChallengeMapScreen.OnFooterPreseed", "wait 1", "press CustomiseScreen.OnNextItemPressed cup", "press CustomiseScreen.OnBackPressed", "wait 1");
+        Assert.Contains("m_cupName: beginner\n  m_uiZoneName: Zone 3", Show());
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
     static LevelCell Cell(int number)
     {
         return EngineHost.LiveObjects().Select(go => go.GetComponent<LevelCell>())

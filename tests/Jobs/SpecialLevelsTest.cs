@@ -23,7 +23,13 @@ public class SpecialLevelsTest : JobTest
         Run("wait 11", "press GameplayScreen.EndGame", "wait 1");
         Assert.Contains("Timer: 0", Show());
         Assert.Contains("m_title: Level failed", Show());
-        Run("wait 2", "press GameplayScreen.OnGameOverRetryPressed", "wait 1", "press PopUpExtraBalls.NoThanks", "press GameplayScreen.StartTimer");
+        Run("wait 2", "press GameplayScreen.OnGameOverRetryPressed", "wait 1", "press PopUpExtraBalls.NoThanks");
+        // A retry from the pause menu closes it: the back button no longer starts the countdown.
+        Run("press GameplayScreen.OnPausePressed", "press GameplayScreen.OnPauseRetryPressed false", "wait 1");
+        string retried = Show();
+        Run("back", "wait 2");
+        Assert.Equal(retried, Show());
+        Run("press GameplayScreen.StartTimer");
         FinishLevel();
         PlayLevel(24);
 
@@ -43,6 +49,7 @@ public class SpecialLevelsTest : JobTest
         // The level started its fan: it pushes the balls in its trigger up until its loop ends, rests
         // for its off time (1 s) and blows again.
         Run("trigger Fan Ball", "wait 1.2");
+        Assert.True(Active<FanWidget>().transform.Find("m_fanAudioSource").GetComponent<AudioSource>().volume > 0);
         Assert.Null(Object.FindObjectOfType<ExplosionVFX>());
         Rigidbody2D ball = GameObject.Find("Ball(Clone)").GetComponent<Rigidbody2D>();
         Assert.True(ball.velocity.y > 0);

@@ -31,8 +31,7 @@ public class PopUpExtraBallsTests : RulesTest
 
     [Theory]
     [InlineData(2, 3, "FFTFFTFFTFFTF")]
-    // A repeat also needs more plays past the first show than the first show took.
-    [InlineData(3, 2, "FFFTFFFTFTFTF")]
+    [InlineData(3, 2, "FFFTFTFTFTFTF")]
     public void ShowsOnTheFirstDueAttemptThenEveryXAttempts(int attempts, int every, string expected)
     {
         PopUpExtraBalls popUp = BuildPopUp(true, false, attempts, every);
