@@ -313,14 +313,11 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
 
     /// <summary>
     /// Sets the screen up for one play on the given arena. It is called from outside, again on
-    /// retry, and after a failed tutorial. m_isEndless and m_arena are set before
+    /// retry, and after a failed tutorial. The mode flags and m_arena are set before PlayedLevel,
     /// IncrementGamesPlayed and PowerUps, which read them.
     /// </summary>
     public void Configure(Arena arena, bool isAR = false, bool isEndless = false, bool skipIntro = false, bool isRetry = false)
     {
-
-        PlayedLevel();
-
         // Countdown beeps and the ten-second warning start afresh for each play.
         m_warningIndex = m_warningTimer;
         m_tenSecondsWarningShown = false;
@@ -344,6 +341,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         m_isAR = isAR;
         m_arena = arena;
         m_ftueMode = !MonoSingleton<FtueSystem>.Instance.GetFtueFirstPlayComplete();
+        PlayedLevel();
         IncrementGamesPlayed();
         m_shareMomentCheck.Init();
         m_shapesPoppedCount = 0;
@@ -1533,7 +1531,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
 
     /// <summary>
     /// Analytics are sent before the retry resets the ball count and continue flags they report.
-    /// The level's stars are set to 0 and the pause menu is closed, as the pause quit closes it,
+    /// A challenge level's stars are set to 0 and the pause menu is closed, as the pause quit closes it,
     /// before the interstitial, which has OnRetryPressed as its callback; without an interstitial
     /// the retry runs at once.
     /// </summary>
@@ -1547,11 +1545,11 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         {
             SendGameFinishedAnalytics(quickRestart ? "quick_restart" : "pause_retry");
             MakeGameEasier();
-        }
 
-        string categoryIdentifier = MonoSingleton<LevelManager>.Instance.GetCurrentCup().Identifier;
-        int levelIndex = MonoSingleton<LevelManager>.Instance.GetCurrentLevelIndex();
-        MonoSingleton<ChallengesDataManager>.Instance.SetLevelStars(categoryIdentifier, levelIndex, 0, 0, false);
+            string categoryIdentifier = MonoSingleton<LevelManager>.Instance.GetCurrentCup().Identifier;
+            int levelIndex = MonoSingleton<LevelManager>.Instance.GetCurrentLevelIndex();
+            MonoSingleton<ChallengesDataManager>.Instance.SetLevelStars(categoryIdentifier, levelIndex, 0, 0, false);
+        }
 
         OnPauseClose();
 

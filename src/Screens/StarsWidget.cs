@@ -49,6 +49,8 @@ public class StarsWidget : BaseBehaviour
     /// </summary>
     public void SetNumStars(int numBalls)
     {
+        // A retry skips the camera pan that configures the widget, so the last result goes here.
+        Configure(m_level);
         m_numBalls = numBalls;
         m_starsAwarded = 0;
         for (int i = 0; i < NUM_STARS; i++)

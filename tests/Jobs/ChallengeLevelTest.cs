@@ -43,6 +43,11 @@ public class ChallengeLevelTest : JobTest
         Assert.Equal(3, Active<StarsWidget>().GetStarsAwarded());
         Assert.Contains("\"max_stars\":3", File.ReadAllText(Path.Combine(m_dataFolder, "ServerStore.json")));
 
+        // A retry that loses shows none of the stars of the play before.
+        Run("wait 2", "press GameplayScreen.OnGameOverRetryPressed", "wait 1", "trigger Cup_regular Ball exit", "trigger Finish Cup_regular", "wait 5.5");
+        Assert.Contains("m_title: Level failed", Show());
+        Assert.Null(Active<StarAnimation>());
+
         Run("wait 2", "press GameplayScreen.OnGameOverQuitPressed", "wait 1");
         Assert.Contains("m_uiStarsOwned: 3", Show());
         Assert.Empty(EngineHost.Exceptions);

@@ -45,7 +45,12 @@ public class EndlessTest : JobTest
     public void AContinueWaitsForTheNextLossTheBarShowsTheXPAndAShorterRunKeepsTheBest()
     {
         PastTutorial();
-        Run("press StartScreen.OnEndlessModePressed", "wait 1", "press EndlessCupSelectionScreen.OnPlayPressed", "wait 3", "trigger Cup_regular Ball exit", "wait 4");
+        // Endless plays and their pause retries leave the last challenge level's counts alone.
+        int plays = SaveDataManager.GetInt("extra_balls_level_played_", "0", 0);
+        Run("press StartScreen.OnEndlessModePressed", "wait 1", "press EndlessCupSelectionScreen.OnPlayPressed", "wait 1", "press GameplayScreen.OnPausePressed", "press GameplayScreen.OnPauseRetryPressed false");
+        Assert.Equal(plays, SaveDataManager.GetInt("extra_balls_level_played_", "0", 0));
+        Assert.Equal(0, SaveDataManager.GetInt("level_fails_", "0", 0));
+        Run("wait 3", "trigger Cup_regular Ball exit", "wait 4");
 
         // After a continue the countdown starts only when the new cup loses its balls: the panel
         // comes back after the grace second, not sooner.
