@@ -1531,9 +1531,9 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
 
     /// <summary>
     /// Analytics are sent before the retry resets the ball count and continue flags they report.
-    /// A challenge level's stars are set to 0 and the pause menu is closed, as the pause quit closes it,
-    /// before the interstitial, which has OnRetryPressed as its callback; without an interstitial
-    /// the retry runs at once.
+    /// A challenge level's stars are set to 0 and the pause menu is closed, as the pause quit
+    /// closes it, before the interstitial, which has OnRetryPressed as its callback; without an
+    /// interstitial the retry runs at once.
     /// </summary>
     public void OnPauseRetryPressed(bool quickRestart)
     {
