@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 13: the AR button waits for the camera permission, lists the AR challenges, and the AR
+/// The AR button waits for the camera permission, lists the AR challenges, and the AR
 /// level starts once the device has found a surface and the platform is placed on it; a lost
 /// surface holds a timed level's countdown until it is found again.
 /// </summary>

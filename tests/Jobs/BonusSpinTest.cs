@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 8: the second endless play (numEndlessPlaysBeforeFirstBonusSpin is 1) offers a bonus spin
+/// The second endless play (numEndlessPlaysBeforeFirstBonusSpin is 1) offers a bonus spin
 /// for a video; the spin picks one of the settings' powerUpInfos and applies it: the lid closes the
 /// cup and opens again once its time, counted from the first popped shape, has run out.
 /// </summary>

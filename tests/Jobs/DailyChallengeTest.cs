@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 12: once a challenge is beaten the start screen offers today's challenge; its result is
+/// Once a challenge is beaten the start screen offers today's challenge; its result is
 /// ranked on the daily leaderboard, shown on the end panel and kept in the rank history.
 /// </summary>
 public class DailyChallengeTest : JobTest

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 17: two wins in a row (difficultyMinWinCount) make the game one step harder, two fails in a
+/// Two wins in a row (difficultyMinWinCount) make the game one step harder, two fails in a
 /// row (difficultyMinLoseCount) one step easier; the next level reports the level it is played at,
 /// and its balls and cup carry that level's bounciness and centre of mass.
 /// </summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 9: after a failed attempt the retry offers the helper cup (or extra balls) for a video.
+/// After a failed attempt the retry offers the helper cup (or extra balls) for a video.
 /// </summary>
 public class ExtraBallsTest : JobTest
 {

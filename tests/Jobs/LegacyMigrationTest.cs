@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 16: the save of the old version (save_data) is moved into the current save and progress at
+/// The save of the old version (save_data) is moved into the current save and progress at
 /// the first run of this version, and only once.
 /// </summary>
 public class LegacyMigrationTest : JobTest

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 11: the fifth completed challenge asks for a rating (the rate-app rule); the map shows the
+/// The fifth completed challenge asks for a rating (the rate-app rule); the map shows the
 /// popup; a low rating leads to the feedback e-mail, and the 15th win asks again on a whole map.
 /// </summary>
 public class RateUsTest : JobTest

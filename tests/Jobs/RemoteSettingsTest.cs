@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 14: the settings JSON is downloaded from the settings host, mapped onto SpillzGameSettings
+/// The settings JSON is downloaded from the settings host, mapped onto SpillzGameSettings
 /// and applied: a changed value on the host shows in the next play. Until a download arrives the
 /// game plays on the settings it ships.
 /// </summary>

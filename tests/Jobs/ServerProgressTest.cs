@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 15: the levels and worlds come from the game server; a result is uploaded as the adventure
+/// The levels and worlds come from the game server; a result is uploaded as the adventure
 /// progress of the cup it was played with, and the next run downloads it.
 /// </summary>
 public class ServerProgressTest : JobTest

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 18: when many balls are lost at once (more than shareMomentSettings.lostBalls within
+/// When many balls are lost at once (more than shareMomentSettings.lostBalls within
 /// inFrames) the play is captured; the end of the play offers that moment for sharing. No shape is
 /// popped here, so the loss is the only capture.
 /// </summary>

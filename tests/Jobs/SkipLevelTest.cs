@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 10: after failsBeforeSkip (3 in the settings) fails of a level, the retry shows the skip
+/// After failsBeforeSkip (3 in the settings) fails of a level, the retry shows the skip
 /// button; a watched video skips the level and goes back to the map.
 /// </summary>
 public class SkipLevelTest : JobTest
