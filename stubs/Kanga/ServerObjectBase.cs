@@ -13,15 +13,15 @@ namespace Kanga
     public abstract class ServerObjectBase
     {
         /// <summary>
-        /// One server key and the field it fills. The flag marks the fields that are written back
-        /// when GenerateHashTable is asked for flagged fields only.
+        /// One server key and the field it fills. The upload flag marks the fields that are written
+        /// back when GenerateHashTable is asked for the upload fields only.
         /// </summary>
         private class Mapping
         {
             public string key;
             public object target;
             public FieldInfo field;
-            public bool flag;
+            public bool upload;
         }
 
         [NonSerialized]
@@ -32,11 +32,11 @@ namespace Kanga
         /// <summary>
         /// The lambda names the field, e.g. () => levelId; its closure is the object that owns it.
         /// </summary>
-        protected void AddMapping<T>(string key, Expression<Func<T>> property, bool flag = false)
+        protected void AddMapping<T>(string key, Expression<Func<T>> property, bool upload = false)
         {
             MemberExpression member = (MemberExpression)property.Body;
             object target = ((ConstantExpression)member.Expression).Value;
-            m_mappings.Add(new Mapping { key = key, target = target, field = (FieldInfo)member.Member, flag = flag });
+            m_mappings.Add(new Mapping { key = key, target = target, field = (FieldInfo)member.Member, upload = upload });
         }
 
         private List<Mapping> GetMappings()
@@ -102,27 +102,27 @@ namespace Kanga
 
         /// <summary>
         /// The mapped fields as key/value pairs, nested objects as tables and arrays as lists. With
-        /// flaggedOnly, only the mappings added with the flag set are written.
+        /// uploadOnly, only the mappings added for upload are written.
         /// </summary>
-        public Hashtable GenerateHashTable(bool flaggedOnly)
+        public Hashtable GenerateHashTable(bool uploadOnly)
         {
             Hashtable table = new Hashtable();
             foreach (Mapping mapping in GetMappings())
             {
-                if (!flaggedOnly || mapping.flag)
+                if (!uploadOnly || mapping.upload)
                 {
-                    table[mapping.key] = WriteValue(mapping.field.GetValue(mapping.target), flaggedOnly);
+                    table[mapping.key] = WriteValue(mapping.field.GetValue(mapping.target), uploadOnly);
                 }
             }
             return table;
         }
 
-        private static object WriteValue(object value, bool flaggedOnly)
+        private static object WriteValue(object value, bool uploadOnly)
         {
             ServerObjectBase obj = value as ServerObjectBase;
             if (obj != null)
             {
-                return obj.GenerateHashTable(flaggedOnly);
+                return obj.GenerateHashTable(uploadOnly);
             }
 
             Array array = value as Array;
@@ -131,7 +131,7 @@ namespace Kanga
                 ArrayList list = new ArrayList();
                 foreach (object item in array)
                 {
-                    list.Add(WriteValue(item, flaggedOnly));
+                    list.Add(WriteValue(item, uploadOnly));
                 }
                 return list;
             }
