@@ -299,7 +299,7 @@ namespace UnityEngine
 	{
 		private readonly string m_name;
 
-		internal AndroidJavaObject(string name, bool quiet) { m_name = name; }
+		internal AndroidJavaObject(string name) { m_name = name; }
 
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { Log(methodName, args); return Answer<ReturnType>(methodName); }
 		public FieldType GetStatic<FieldType>(string fieldName) { EngineHost.Log("Android: " + m_name + "." + fieldName); return Answer<FieldType>(fieldName); }
@@ -308,13 +308,13 @@ namespace UnityEngine
 
 		private T Answer<T>(string member)
 		{
-			return typeof(AndroidJavaObject).IsAssignableFrom(typeof(T)) ? (T)(object)new AndroidJavaObject(m_name + "." + member, true) : default(T);
+			return typeof(AndroidJavaObject).IsAssignableFrom(typeof(T)) ? (T)(object)new AndroidJavaObject(m_name + "." + member) : default(T);
 		}
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
-		public AndroidJavaClass(string className) : base(className, true) { }
+		public AndroidJavaClass(string className) : base(className) { }
 	}
 }
 
