@@ -524,7 +524,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
             {
                 // When the save check passes for the configured count, the view is recorded and
                 // the tilt tutorial is shown.
-                if (MonoSingleton<Accelerometer>.Instance.IsAccelEnabledForGameMode() && SpillzSaveManager.Instance.HasViewedFtueTiltForEndless(m_settings.m_accelSettings.endlessFTUENumTimes))
+                if (MonoSingleton<Accelerometer>.Instance.IsAccelEnabledForGameMode() && SpillzSaveManager.Instance.IsFtueTiltDueForEndless(m_settings.m_accelSettings.endlessFTUENumTimes))
                 {
                     SpillzSaveManager.Instance.FTUETiltViewedForEndless();
                     m_prefabFtueAccelControl.gameObject.SetActive(true);
@@ -533,7 +533,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
             }
             else
             {
-                if (MonoSingleton<Accelerometer>.Instance.IsAccelEnabledForGameMode() && SpillzSaveManager.Instance.HasViewedFtueTiltForChallenge(m_settings.m_accelSettings.challengeFTUENumTimes))
+                if (MonoSingleton<Accelerometer>.Instance.IsAccelEnabledForGameMode() && SpillzSaveManager.Instance.IsFtueTiltDueForChallenge(m_settings.m_accelSettings.challengeFTUENumTimes))
                 {
                     SpillzSaveManager.Instance.FTUETiltViewedForChallenge();
                     m_prefabFtueAccelControl.gameObject.SetActive(true);

@@ -120,12 +120,12 @@ public class SpillzSaveManager
     /// True while the tilt tutorial has been shown fewer than the given number of times, that is,
     /// while it is still due.
     /// </summary>
-    public bool HasViewedFtueTiltForEndless(int times)
+    public bool IsFtueTiltDueForEndless(int times)
     {
         return m_data.tiltViewsEndless < times;
     }
 
-    public bool HasViewedFtueTiltForChallenge(int times)
+    public bool IsFtueTiltDueForChallenge(int times)
     {
         return m_data.tiltViewsChallenge < times;
     }
