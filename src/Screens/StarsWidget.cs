@@ -74,7 +74,7 @@ public class StarsWidget : BaseBehaviour
 
     public void OnStarFinished(int starId)
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_STAR, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_STAR, CHANNEL.UI);
         if (starId + 1 < m_starsAwarded)
         {
             m_stars[starId + 1].SetActive(true);
