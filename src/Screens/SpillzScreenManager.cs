@@ -39,14 +39,14 @@ public static class SpillzScreenManager
         return prefab.GetComponent<UI.Screen>();
     }
 
-    public static UI.Screen PushScreen(ScreenID id, bool flag)
+    public static UI.Screen PushScreen(ScreenID id, bool overlay)
     {
-        return MonoSingleton<ScreenManager>.Instance.PushScreen(GetScreenPrefab(id), flag);
+        return MonoSingleton<ScreenManager>.Instance.PushScreen(GetScreenPrefab(id), overlay);
     }
 
-    public static UI.Screen ReplaceScreen(ScreenID id, bool flag)
+    public static UI.Screen ReplaceScreen(ScreenID id, bool overlay)
     {
-        return MonoSingleton<ScreenManager>.Instance.ReplaceScreen(GetScreenPrefab(id), flag);
+        return MonoSingleton<ScreenManager>.Instance.ReplaceScreen(GetScreenPrefab(id), overlay);
     }
 
     /// <summary>
