@@ -2431,18 +2431,18 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         data[5] = new Dispatcher.Param() { name = "powerup_offered", value = m_bonusSpinner.GetPowerUpID() };
         data[6] = new Dispatcher.Param() { name = "powerup_used", value = m_bonusSpinner.WasShown() };
 
-        string backgroundPowerUpName;
-        InventoryItemAccessor powerup = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory("background");
-        backgroundPowerUpName = powerup.clientID;
-        data[7] = new Dispatcher.Param() { name = "background_type", value = backgroundPowerUpName };
+        string backgroundName;
+        InventoryItemAccessor equippedItem = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory("background");
+        backgroundName = equippedItem.clientID;
+        data[7] = new Dispatcher.Param() { name = "background_type", value = backgroundName };
 
-        powerup = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory("balls");
-        string ballPowerUpName = powerup.clientID;
-        data[8] = new Dispatcher.Param() { name = "ball_type", value = ballPowerUpName };
+        equippedItem = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory("balls");
+        string ballName = equippedItem.clientID;
+        data[8] = new Dispatcher.Param() { name = "ball_type", value = ballName };
 
-        powerup = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory("blocks");
-        string blockPowerUpName = powerup.clientID;
-        data[9] = new Dispatcher.Param() { name = "block_type", value = blockPowerUpName };
+        equippedItem = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory("blocks");
+        string blockName = equippedItem.clientID;
+        data[9] = new Dispatcher.Param() { name = "block_type", value = blockName };
 
         bool wallsEnabled;
         var gameSettings = SpillzGameSettingsManager.Instance.GetGameSettings();
