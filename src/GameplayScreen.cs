@@ -686,12 +686,10 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         {
             for (int i = 0; i < scores.Count; i++)
             {
-                MilestoneWidget temp = new MilestoneWidget();
+                MilestoneWidget milestone = Instantiate(m_milestonePrefab, transform, false);
+                milestone.Configure(scores[i], i == 0);
 
-                temp = Instantiate(m_milestonePrefab, transform, false);
-                temp.Configure(scores[i], i == 0);
-
-                m_milestones.Add(temp);
+                m_milestones.Add(milestone);
             }
         }
         else
@@ -737,10 +735,10 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
     {
         if (m_bestDistance > 0)
         {
-            MilestoneWidget temp = Instantiate(m_milestonePrefab, transform, false);
-            temp.Configure(m_bestDistance);
+            MilestoneWidget milestone = Instantiate(m_milestonePrefab, transform, false);
+            milestone.Configure(m_bestDistance);
 
-            m_milestones.Add(temp);
+            m_milestones.Add(milestone);
         }
 
         EndlessArena endlessArena = (EndlessArena)m_arena;
