@@ -548,8 +548,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
                     // Animator speed is the inverse of the level time. For 60 s it is 1/60, so the
                     // egg clip plays 60 times slower than its normal pace. The level time must be
                     // above zero.
-                    float eggTimespeed = 1f / MonoSingleton<LevelManager>.Instance.GetLevelRequiredTimeInSeconds(m_isAR, MonoSingleton<LevelManager>.Instance.GetCurrentLevelIndex());
-                    animator.speed = eggTimespeed;
+                    animator.speed = 1f / MonoSingleton<LevelManager>.Instance.GetLevelRequiredTimeInSeconds(m_isAR, MonoSingleton<LevelManager>.Instance.GetCurrentLevelIndex());
                 }
 
                 // Unpauses m_timer for this play.
@@ -975,8 +974,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
     bool IsTimerAnimPlaying(string anim)
     {
         var animator = m_timerGameObject.GetComponent<Animator>();
-        bool isPlaying = animator.GetCurrentAnimatorStateInfo(0).IsName(anim);
-        return isPlaying;
+        return animator.GetCurrentAnimatorStateInfo(0).IsName(anim);
     }
 
     /// <summary>
@@ -1149,12 +1147,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
 
     void UpdateEndless()
     {
-        EndlessArena endlessArena = null;
-
-        if (endlessArena == null)
-        {
-            endlessArena = (EndlessArena)m_arena;
-        }
+        EndlessArena endlessArena = (EndlessArena)m_arena;
 
         // Markers are repositioned every frame with the same formula as CreateSingleMilestone, so
         // they scroll as the distance grows.
@@ -1859,8 +1852,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
             var animator = m_eggTimer.GetComponent<Animator>();
             animator.Play(EGG_TIMER, -1, 0);
 
-            float eggTimespeed = 1f / MonoSingleton<LevelManager>.Instance.GetLevelRequiredTimeInSeconds(m_isAR, MonoSingleton<LevelManager>.Instance.GetCurrentLevelIndex());
-            animator.speed = eggTimespeed;
+            animator.speed = 1f / MonoSingleton<LevelManager>.Instance.GetLevelRequiredTimeInSeconds(m_isAR, MonoSingleton<LevelManager>.Instance.GetCurrentLevelIndex());
             m_warningIndex = m_warningTimer;
             m_shouldDecreaseTimer = false;
 
