@@ -2096,8 +2096,8 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
             }
             else
             {
-                bool CanShowCrossPromotion = MonoSingleton<CrossPromotionManager>.Instance.CanShowCrossPromotionAtLocation(CrossPromotionLocations.AMBIENT);
-                if (m_crossPromotionAmbientModel != null && CanShowCrossPromotion)
+                bool showAmbientPromo = MonoSingleton<CrossPromotionManager>.Instance.CanShowCrossPromotionAtLocation(CrossPromotionLocations.AMBIENT);
+                if (m_crossPromotionAmbientModel != null && showAmbientPromo)
                 {
                     GameObject parentContainer = endless ? m_crossPromotionAmbientContainerEndless : m_crossPromotionAmbientContainer;
                     m_crossPromotionObject = Instantiate(m_crossPromotionAmbientModel, parentContainer.transform);
