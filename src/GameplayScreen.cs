@@ -548,8 +548,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
                     // Animator speed is the inverse of the level time. For 60 s it is 1/60, so the
                     // egg clip plays 60 times slower than its normal pace. The level time must be
                     // above zero.
-                    float eggTimespeed = 1f / MonoSingleton<LevelManager>.Instance.GetLevelRequiredTimeInSeconds(m_isAR, MonoSingleton<LevelManager>.Instance.GetCurrentLevelIndex());
-                    animator.speed = eggTimespeed;
+                    animator.speed = 1f / MonoSingleton<LevelManager>.Instance.GetLevelRequiredTimeInSeconds(m_isAR, MonoSingleton<LevelManager>.Instance.GetCurrentLevelIndex());
                 }
 
                 // Unpauses m_timer for this play.
@@ -686,12 +685,10 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         {
             for (int i = 0; i < scores.Count; i++)
             {
-                MilestoneWidget temp = new MilestoneWidget();
+                MilestoneWidget milestone = Instantiate(m_milestonePrefab, transform, false);
+                milestone.Configure(scores[i], i == 0);
 
-                temp = Instantiate(m_milestonePrefab, transform, false);
-                temp.Configure(scores[i], i == 0);
-
-                m_milestones.Add(temp);
+                m_milestones.Add(milestone);
             }
         }
         else
@@ -737,10 +734,10 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
     {
         if (m_bestDistance > 0)
         {
-            MilestoneWidget temp = Instantiate(m_milestonePrefab, transform, false);
-            temp.Configure(m_bestDistance);
+            MilestoneWidget milestone = Instantiate(m_milestonePrefab, transform, false);
+            milestone.Configure(m_bestDistance);
 
-            m_milestones.Add(temp);
+            m_milestones.Add(milestone);
         }
 
         EndlessArena endlessArena = (EndlessArena)m_arena;
@@ -977,8 +974,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
     bool IsTimerAnimPlaying(string anim)
     {
         var animator = m_timerGameObject.GetComponent<Animator>();
-        bool isPlaying = animator.GetCurrentAnimatorStateInfo(0).IsName(anim);
-        return isPlaying;
+        return animator.GetCurrentAnimatorStateInfo(0).IsName(anim);
     }
 
     /// <summary>
@@ -1151,12 +1147,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
 
     void UpdateEndless()
     {
-        EndlessArena endlessArena = null;
-
-        if (endlessArena == null)
-        {
-            endlessArena = (EndlessArena)m_arena;
-        }
+        EndlessArena endlessArena = (EndlessArena)m_arena;
 
         // Markers are repositioned every frame with the same formula as CreateSingleMilestone, so
         // they scroll as the distance grows.
@@ -1861,8 +1852,7 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
             var animator = m_eggTimer.GetComponent<Animator>();
             animator.Play(EGG_TIMER, -1, 0);
 
-            float eggTimespeed = 1f / MonoSingleton<LevelManager>.Instance.GetLevelRequiredTimeInSeconds(m_isAR, MonoSingleton<LevelManager>.Instance.GetCurrentLevelIndex());
-            animator.speed = eggTimespeed;
+            animator.speed = 1f / MonoSingleton<LevelManager>.Instance.GetLevelRequiredTimeInSeconds(m_isAR, MonoSingleton<LevelManager>.Instance.GetCurrentLevelIndex());
             m_warningIndex = m_warningTimer;
             m_shouldDecreaseTimer = false;
 
@@ -2106,8 +2096,8 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
             }
             else
             {
-                bool CanShowCrossPromotion = MonoSingleton<CrossPromotionManager>.Instance.CanShowCrossPromotionAtLocation(CrossPromotionLocations.AMBIENT);
-                if (m_crossPromotionAmbientModel != null && CanShowCrossPromotion)
+                bool showAmbientPromo = MonoSingleton<CrossPromotionManager>.Instance.CanShowCrossPromotionAtLocation(CrossPromotionLocations.AMBIENT);
+                if (m_crossPromotionAmbientModel != null && showAmbientPromo)
                 {
                     GameObject parentContainer = endless ? m_crossPromotionAmbientContainerEndless : m_crossPromotionAmbientContainer;
                     m_crossPromotionObject = Instantiate(m_crossPromotionAmbientModel, parentContainer.transform);
@@ -2431,18 +2421,18 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
         data[5] = new Dispatcher.Param() { name = "powerup_offered", value = m_bonusSpinner.GetPowerUpID() };
         data[6] = new Dispatcher.Param() { name = "powerup_used", value = m_bonusSpinner.WasShown() };
 
-        string backgroundPowerUpName;
-        InventoryItemAccessor powerup = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory("background");
-        backgroundPowerUpName = powerup.clientID;
-        data[7] = new Dispatcher.Param() { name = "background_type", value = backgroundPowerUpName };
+        string backgroundName;
+        InventoryItemAccessor equippedItem = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory("background");
+        backgroundName = equippedItem.clientID;
+        data[7] = new Dispatcher.Param() { name = "background_type", value = backgroundName };
 
-        powerup = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory("balls");
-        string ballPowerUpName = powerup.clientID;
-        data[8] = new Dispatcher.Param() { name = "ball_type", value = ballPowerUpName };
+        equippedItem = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory("balls");
+        string ballName = equippedItem.clientID;
+        data[8] = new Dispatcher.Param() { name = "ball_type", value = ballName };
 
-        powerup = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory("blocks");
-        string blockPowerUpName = powerup.clientID;
-        data[9] = new Dispatcher.Param() { name = "block_type", value = blockPowerUpName };
+        equippedItem = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory("blocks");
+        string blockName = equippedItem.clientID;
+        data[9] = new Dispatcher.Param() { name = "block_type", value = blockName };
 
         bool wallsEnabled;
         var gameSettings = SpillzGameSettingsManager.Instance.GetGameSettings();
