@@ -456,7 +456,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
     #region Customisation Screen
     public void OnFooterPreseed()
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_ENTER_CUSTOMISATION_SCREEN, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_ENTER_CUSTOMISATION_SCREEN, CHANNEL.UI);
         // Blocks the system back button until OnReturnToScreen clears it.
         m_isInCustomiseScreen = true;
         CustomiseScreen cs = (CustomiseScreen)MonoSingleton<ScreenManager>.Instance.PushScreen(m_customiseScreen, false);
@@ -759,7 +759,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
     
     public void OnNoAdsPressed()
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_BUTTON_PRESSED, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_BUTTON_PRESSED, CHANNEL.UI);
         if(Application.internetReachability != NetworkReachability.NotReachable)
         {
             Dispatcher.SendEvent("no_ads_pressed");

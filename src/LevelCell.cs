@@ -112,7 +112,7 @@ public class LevelCell : SpillzBaseBehaviour
     {
         s_unlockedCount ++;
         yield return new WaitForSeconds(DELAY_BEFORE_UNLOCKED_ANIM * s_unlockedCount);
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_LEVEL_UNLOCKED, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_LEVEL_UNLOCKED, CHANNEL.UI);
         m_uiAnimator.PlayAnimation(ANIM_LEVELUNLOCK);
     }
 
@@ -120,7 +120,7 @@ public class LevelCell : SpillzBaseBehaviour
     {
         if (!m_locked)
         {
-            MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_LEVEL_SELECTED, 2);
+            MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_LEVEL_SELECTED, CHANNEL.UI);
             // Configure must have set the callback before an unlocked cell is pressed.
             m_pressedCallback(m_levelIndex);
         }

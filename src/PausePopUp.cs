@@ -7,7 +7,7 @@ public class PausePopUp : MonoBehaviour
 {
     public void OnAnimationFinished()
     {
-        AudioManager.Instance.PauseChannel(3);
+        AudioManager.Instance.PauseChannel(CHANNEL.BGM_LOOP);
         // Runs after the pop-up animation so the animation finishes before game time stops.
         Time.timeScale = 0;
     }

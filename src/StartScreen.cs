@@ -134,9 +134,9 @@ public class StartScreen : XPBarScreen
         }
 
         SetScoreAndCup();
-        MonoSingleton<AudioManager>.Instance.Play(SFX_FRONT_END_MUSIC, 1, 0, true);
+        MonoSingleton<AudioManager>.Instance.Play(SFX_FRONT_END_MUSIC, CHANNEL.BGM, 0, true);
         
-        MonoSingleton<AudioManager>.Instance.PauseChannel(3, 0.0f);
+        MonoSingleton<AudioManager>.Instance.PauseChannel(CHANNEL.BGM_LOOP, 0.0f);
 
         // CheckNoAds ignores its argument and re-reads the purchase state, so the value passed has
         // no effect.
