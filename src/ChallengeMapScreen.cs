@@ -698,20 +698,20 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
 	private void UpdateUI(bool forceUpdate=false)
     {
         int newZone = m_zone;
-        // Both values are 1-based zone numbers. topChunk is the zone of m_bottomChunk and
-        // bottomChunk is the zone of m_topChunk, which matches how startLevel picks levels below.
-        int bottomChunk = m_bottomLevelChunkIndex + 2;
-        int topChunk = m_bottomLevelChunkIndex + 1;
+        // Both values are 1-based zone numbers. lowerZone is the zone of m_bottomChunk and
+        // upperZone is the zone of m_topChunk, which matches how startLevel picks levels below.
+        int upperZone = m_bottomLevelChunkIndex + 2;
+        int lowerZone = m_bottomLevelChunkIndex + 1;
 
         // The lower zone is shown while the top chunk's local y is still above the half-container
         // line plus BETWEEN_WORLDS_OFFSET; below that line the upper zone is shown.
-        if ( m_zone != topChunk && m_topChunk.transform.localPosition.y > (-m_containerSizeY*0.5f + BETWEEN_WORLDS_OFFSET) )
+        if ( m_zone != lowerZone && m_topChunk.transform.localPosition.y > (-m_containerSizeY*0.5f + BETWEEN_WORLDS_OFFSET) )
         {
-            newZone = topChunk;
+            newZone = lowerZone;
         }
-        else if( m_zone != bottomChunk && m_topChunk.transform.localPosition.y < (-m_containerSizeY*0.5f + BETWEEN_WORLDS_OFFSET) )
+        else if( m_zone != upperZone && m_topChunk.transform.localPosition.y < (-m_containerSizeY*0.5f + BETWEEN_WORLDS_OFFSET) )
         {
-            newZone = bottomChunk;
+            newZone = upperZone;
         }
 
         if(m_zone != newZone || forceUpdate == true)
@@ -719,7 +719,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
         	m_uiZoneName.text = string.Format(TextManager.Get ("ChallengeMap.Zone"),newZone.ToString());
          	
             //Updating stars
-            int startLevel = newZone == topChunk ? LEVELS_PER_CHUNK * m_bottomLevelChunkIndex : (m_bottomLevelChunkIndex + 1) * LEVELS_PER_CHUNK;
+            int startLevel = newZone == lowerZone ? LEVELS_PER_CHUNK * m_bottomLevelChunkIndex : (m_bottomLevelChunkIndex + 1) * LEVELS_PER_CHUNK;
             // Inclusive range of one zone, e.g. bottom index 2 gives levels 40 to 59.
             int totalOwnedStars = MonoSingleton<ChallengesDataManager>.Instance.GetTotalStarsInRange(m_currentCupId, startLevel, startLevel + (LEVELS_PER_CHUNK - 1));
             
