@@ -139,15 +139,15 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
     /// </summary>
     private GameObject GetThemeCup ()
     {
-        SpillzInventoryItemAccessor iialer = null; 
-        iialer = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory(CUP_THEME_CATEGORY); ;
+        SpillzInventoryItemAccessor itemAccessor = null; 
+        itemAccessor = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory(CUP_THEME_CATEGORY);
 
-        if (iialer == null) 
+        if (itemAccessor == null) 
         {
             return null;
         }
 
-        return iialer.themeItem;
+        return itemAccessor.themeItem;
     }
 
 	/// <summary>
@@ -267,8 +267,8 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
 			List<InventoryItemAccessor> themeCupGOList = InventoryItemThemeManager.Instance.GetAllAccessorsOfCategory(CUP_THEME_CATEGORY);
 			for (int i = 0; i < themeCupGOList.Count; i++)
 			{
-                SpillzInventoryItemAccessor iialer = (SpillzInventoryItemAccessor)themeCupGOList[i]; 
-                GameObject CupGO = iialer.themeItem;
+                SpillzInventoryItemAccessor itemAccessor = (SpillzInventoryItemAccessor)themeCupGOList[i]; 
+                GameObject CupGO = itemAccessor.themeItem;
 				Cup cup = CupGO.GetComponent<Cup>();
 				cups.Add(cup);
 			}
@@ -521,7 +521,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
 	/// </summary>
 	private GameObject GetCurrentThemeCup(bool isAR)
     {
-        SpillzInventoryItemAccessor iialer = null; 
+        SpillzInventoryItemAccessor itemAccessor = null; 
 
 		if (isAR)
         {
@@ -530,19 +530,19 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
 
         if (m_currentGameMode == GameMode.FTUE)
         {
-            iialer = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetDefaultAccessorsOfCategory(CUP_THEME_CATEGORY);
-		    return iialer.themeItem;
+            itemAccessor = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetDefaultAccessorsOfCategory(CUP_THEME_CATEGORY);
+		    return itemAccessor.themeItem;
         }
 
-        iialer = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory(CUP_THEME_CATEGORY);
-        if (iialer == null) 
+        itemAccessor = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory(CUP_THEME_CATEGORY);
+        if (itemAccessor == null) 
         {
-            iialer = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetDefaultAccessorsOfCategory(CUP_THEME_CATEGORY);
-            return iialer.themeItem;
+            itemAccessor = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetDefaultAccessorsOfCategory(CUP_THEME_CATEGORY);
+            return itemAccessor.themeItem;
         }
 
 		//There should always be a cup
-		return iialer.themeItem;
+		return itemAccessor.themeItem;
     }
 
     /// <summary>
@@ -551,7 +551,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
     /// </summary>
     private GameObject GetCurrentThemeBackground()
     {
-        SpillzInventoryItemAccessor iialer = null; 
+        SpillzInventoryItemAccessor itemAccessor = null; 
 
 		if (m_currentGameMode == GameMode.AR)
         {
@@ -560,18 +560,18 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
 
         if (m_currentGameMode == GameMode.FTUE)
         {
-            iialer = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetDefaultAccessorsOfCategory(BACKGROUND_THEME_CATEGORY);
-            return iialer.themeItem;
+            itemAccessor = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetDefaultAccessorsOfCategory(BACKGROUND_THEME_CATEGORY);
+            return itemAccessor.themeItem;
         }
 
-        iialer = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory(BACKGROUND_THEME_CATEGORY);
-        if (iialer == null) 
+        itemAccessor = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory(BACKGROUND_THEME_CATEGORY);
+        if (itemAccessor == null) 
         {
-            iialer = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetDefaultAccessorsOfCategory(BACKGROUND_THEME_CATEGORY);
-            return iialer.themeItem;    
+            itemAccessor = (SpillzInventoryItemAccessor)InventoryItemThemeManager.Instance.GetDefaultAccessorsOfCategory(BACKGROUND_THEME_CATEGORY);
+            return itemAccessor.themeItem;    
         }
 
-        return iialer.themeItem;
+        return itemAccessor.themeItem;
     }
 
     /// <summary>
