@@ -434,12 +434,12 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
 		return arena;
     }
 
-    public Arena LoadChallengeLevel(int level, int cupIndex, bool m_isAr)
+    public Arena LoadChallengeLevel(int level, int cupIndex, bool isAR)
     {
         Arena arena;
-        if (LevelManager.Instance.IsLevelValid(level, m_isAr))
+        if (LevelManager.Instance.IsLevelValid(level, isAR))
         {
-            arena = LevelManager.Instance.LoadLevel(level, cupIndex, m_isAr);
+            arena = LevelManager.Instance.LoadLevel(level, cupIndex, isAR);
         }
         else
         {
@@ -579,7 +579,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
     /// is -1, so GetCurrentLevelID returns an empty string. The tutorial level is configured with
     /// null level settings.
     /// </summary>
-    public Arena LoadTutorialLevel(Transform m_messageBoxContainer = null)
+    public Arena LoadTutorialLevel(Transform messageBoxContainer = null)
     {
 		m_currentGameMode = GameMode.FTUE;
 		m_currentLevel = -1;
@@ -597,7 +597,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
         SpillzGameSettings gameSettings = SpillzGameSettingsManager.Instance.GetGameSettings();
         ftueLevel.Configure(gameSettings, null, true, false);
 
-        ftueLevel.SetMessageBoxContainer(m_messageBoxContainer);
+        ftueLevel.SetMessageBoxContainer(messageBoxContainer);
 
 		FtueSystem.Instance.SetFtueLevel(ftueLevel);
 
