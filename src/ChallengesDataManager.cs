@@ -137,7 +137,7 @@ public class ChallengesDataManager : MonoSingleton<ChallengesDataManager>, Adven
     /// <param name="skippedLevel">If set to <c>true</c> skipped level.</param>
     public void SetLevelStars(string cupId, int level, int score, int stars, bool skippedLevel = false)
     {
-        AdventureProgress.Progress[] butteredProgress = m_progress[cupId].progress;
+        AdventureProgress.Progress[] cupProgress = m_progress[cupId].progress;
 
         // A skipped level bypasses the failure branch and is recorded even with zero stars.
         if (!skippedLevel) {
@@ -145,7 +145,7 @@ public class ChallengesDataManager : MonoSingleton<ChallengesDataManager>, Adven
             // which is one not yet recorded. A negative level never counts, because the array
             // length is never below zero.
             if (level < 0 || stars <= 0) {
-                if (level >= butteredProgress.Length) {
+                if (level >= cupProgress.Length) {
                     int tries = SaveDataManager.GetInt("level_fails_", level.ToString(), 0) + 1;
                     SaveDataManager.SetInt("level_fails_", level.ToString(), tries);
                 }
@@ -155,19 +155,19 @@ public class ChallengesDataManager : MonoSingleton<ChallengesDataManager>, Adven
 
         // Example: length 3, level 5 gives length 6. Entries 3, 4 and 5 are created with one star
         // each, and entry 5 is then updated below.
-        if (level >= butteredProgress.Length) {
+        if (level >= cupProgress.Length) {
             // There is no data for this level, so extend the progress array!
-            int oldLength = butteredProgress.Length;
+            int oldLength = cupProgress.Length;
             int newLength = level + 1;
             AdventureProgress.Progress[] temp = (AdventureProgress.Progress[]) new AdventureProgress.Progress[newLength];
-            System.Array.Copy(butteredProgress, temp, oldLength);
+            System.Array.Copy(cupProgress, temp, oldLength);
             for (int i = oldLength; i < newLength; i++) {
                 temp[i] = new AdventureProgress.Progress();
                 temp[i].maxStars = 1;
                 temp[i].levelId = i;
             }
             
-            butteredProgress = temp;
+            cupProgress = temp;
             // The new array must be written back, because reassigning the local variable does not
             // change the stored object.
             m_progress[cupId].progress = temp;
@@ -175,7 +175,7 @@ public class ChallengesDataManager : MonoSingleton<ChallengesDataManager>, Adven
             SaveDataManager.SetInt("level_fails_", level.ToString(), 0);
         }
         
-        AdventureProgress.Progress levelProgress = butteredProgress[level];
+        AdventureProgress.Progress levelProgress = cupProgress[level];
         // Best values only, so a worse replay never lowers them. A score of 0 leaves highScore
         // unchanged.
         levelProgress.highScore = score > levelProgress.highScore ? score : levelProgress.highScore;
