@@ -144,7 +144,7 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
 
     private void HandleShowRateApp()
     {
-        ratingPopUp = Instantiate(m_ratePopUpPrefab) as GameObject;
+        ratingPopUp = Instantiate(m_ratePopUpPrefab);
         ratingPopUp.transform.SetParent(gameObject.transform, false);
     }
 

@@ -159,7 +159,7 @@ public class ChallengesDataManager : MonoSingleton<ChallengesDataManager>, Adven
             // There is no data for this level, so extend the progress array!
             int oldLength = cupProgress.Length;
             int newLength = level + 1;
-            AdventureProgress.Progress[] temp = (AdventureProgress.Progress[]) new AdventureProgress.Progress[newLength];
+            AdventureProgress.Progress[] temp = new AdventureProgress.Progress[newLength];
             System.Array.Copy(cupProgress, temp, oldLength);
             for (int i = oldLength; i < newLength; i++) {
                 temp[i] = new AdventureProgress.Progress();

@@ -57,7 +57,7 @@ public class SplashScreen : UI.Screen
             m_counter++;
             m_deltaTime += (Time.deltaTime - m_deltaTime) * 0.1f;
             float fps = 1.0f / m_deltaTime;
-            m_avgFPS = (m_avgFPS * m_counter + fps) / ((float)m_counter + 1.0f);
+            m_avgFPS = (m_avgFPS * m_counter + fps) / (m_counter + 1.0f);
         }
         else if (m_avgFPS < 28)
         {

@@ -210,7 +210,7 @@ public class StartScreen : XPBarScreen
     
     private void HandleShowRateApp()
     {
-        GameObject ratePrefab = Instantiate(m_ratePopUpPrefab) as GameObject;
+        GameObject ratePrefab = Instantiate(m_ratePopUpPrefab);
         ratePrefab.transform.SetParent(gameObject.transform, false);
     }
 
