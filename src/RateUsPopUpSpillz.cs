@@ -193,17 +193,17 @@ public class RateUsPopUpSpillz : Core.Utils.PopupBase
         string versionNumber = SpillzServer.Instance.AuthDetails.authGameEditionVersion;
 
         // Recipient
-        string subject = TextManager.Get("SettingsScreen.EmailRecipient");
+        string recipient = TextManager.Get("SettingsScreen.EmailRecipient");
 
         // Subject
-        string title = EscapeURL(TextManager.Get("SettingsScreen.EmailSubject"));
+        string subject = EscapeURL(TextManager.Get("SettingsScreen.EmailSubject"));
 
         // Body
         string body = EscapeURL(string.Format(TextManager.Get("SettingsScreen.EmailBody"), playerID));
 
         // The recipient goes in unescaped. Only the subject and body are escaped.
-        string emailAddress = "mailto:" + subject + "?subject=" + title + "&body=" + body;
-        Application.OpenURL(emailAddress);
+        string mailtoUrl = "mailto:" + recipient + "?subject=" + subject + "&body=" + body;
+        Application.OpenURL(mailtoUrl);
     }
 
     private string EscapeURL(string url)

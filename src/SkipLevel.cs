@@ -42,9 +42,9 @@ public class SkipLevel : BaseBehaviour
     {
         SpillzServerObjects.SpillzGameSettings settings = SpillzGameSettingsManager.Instance.GetGameSettings();
 
-        int levelID = LevelManager.Instance.GetCurrentLevelIndex();
+        int levelIndex = LevelManager.Instance.GetCurrentLevelIndex();
 
-        int levelFailed = SaveDataManager.GetInt("level_fails_", levelID.ToString());
+        int failCount = SaveDataManager.GetInt("level_fails_", levelIndex.ToString());
 
         bool isAdAvailable = AdsManager.Instance.CanShowUserRequestedAd(RAW_VIDEO_SKIP_LEVEL_ID);
 
@@ -56,10 +56,10 @@ public class SkipLevel : BaseBehaviour
         }
 
         // tell me about the fails in the level baby
-        bool failsAfterSomething = (levelFailed >= settings.gamePlaySettings.failsBeforeSkip);
+        bool enoughFails = (failCount >= settings.gamePlaySettings.failsBeforeSkip);
         // With failsBeforeSkip of 3, the button appears from the third recorded failure of this
         // level.
-        m_button.SetActive(failsAfterSomething);
+        m_button.SetActive(enoughFails);
     }
 
     public void OnSkipLevelPressed()
@@ -84,8 +84,8 @@ public class SkipLevel : BaseBehaviour
                 {
                     // Unlock the level
                     string cupID = LevelManager.Instance.GetCurrentCup().Identifier;
-                    int lvlID = LevelManager.Instance.GetCurrentLevelIndex();
-                    ChallengesDataManager.Instance.SetLevelStars(cupID, lvlID, 0, 0, true);
+                    int levelIndex = LevelManager.Instance.GetCurrentLevelIndex();
+                    ChallengesDataManager.Instance.SetLevelStars(cupID, levelIndex, 0, 0, true);
 
                     // Analytics
                     var analytics = new System.Collections.Generic.List<Dispatcher.Param>();

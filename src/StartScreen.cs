@@ -210,8 +210,8 @@ public class StartScreen : XPBarScreen
     
     private void HandleShowRateApp()
     {
-        GameObject ratePrefab = Instantiate(m_ratePopUpPrefab);
-        ratePrefab.transform.SetParent(gameObject.transform, false);
+        GameObject ratePopUp = Instantiate(m_ratePopUpPrefab);
+        ratePopUp.transform.SetParent(gameObject.transform, false);
     }
 
 
@@ -300,8 +300,8 @@ public class StartScreen : XPBarScreen
         if (granted)
         {
             MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_PRESSED_AR);
-            ChallengeScreen endlessScreen = SpillzScreenManager.PushScreen(ScreenID.CHALLENGES_SCREEN, false) as ChallengeScreen;
-            endlessScreen.SetARChallenges(true);
+            ChallengeScreen challengeScreen = SpillzScreenManager.PushScreen(ScreenID.CHALLENGES_SCREEN, false) as ChallengeScreen;
+            challengeScreen.SetARChallenges(true);
         }
         else
         {
