@@ -24,7 +24,7 @@ public class SplashScreen : UI.Screen
 
     protected override void Awake()
     {
-        MonoSingleton < AppDelegateLoudspeaker> .Instance.SetReadyForMessages();
+        MonoSingleton<AppDelegateLoudspeaker>.Instance.SetReadyForMessages();
     }
 
     protected override void Start()
