@@ -795,8 +795,7 @@ public class LevelManager : MonoSingleton<LevelManager>, LevelServer.IDelegate
 
 	public string GetLevelCategory()
 	{
-		bool IsAR = GetCurrentLevelIsAR();
-		return GetLevelSettings(m_currentLevel, IsAR).categoryID;
+		return GetLevelSettings(m_currentLevel, GetCurrentLevelIsAR()).categoryID;
 	}
 
 	private SpillzLevel[] m_levelSettings;

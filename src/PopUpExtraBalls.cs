@@ -206,8 +206,7 @@ public class PopUpExtraBalls : SpillzBaseBehaviour
         gameObject.SetActive(true);
         SpillzServerObjects.SpillzGameSettings gameSettings = SpillzGameSettingsManager.Instance.GetGameSettings();
         // The localised text is a format string, and its placeholder takes the spout ball count.
-        string meterText = string.Format(TextManager.Get("Powerup.StartWithMoreBalls"), gameSettings.numBallsInChallengeSpout);
-        m_extraBallsButtonText.text = meterText;
+        m_extraBallsButtonText.text = string.Format(TextManager.Get("Powerup.StartWithMoreBalls"), gameSettings.numBallsInChallengeSpout);
         m_extraBallsTitle.text = TextManager.Get("ExtraBallsPopUp.ExtraBalls");
     }
 
