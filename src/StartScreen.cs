@@ -134,9 +134,9 @@ public class StartScreen : XPBarScreen
         }
 
         SetScoreAndCup();
-        MonoSingleton<AudioManager>.Instance.Play(SFX_FRONT_END_MUSIC, 1, 0, true);
+        MonoSingleton<AudioManager>.Instance.Play(SFX_FRONT_END_MUSIC, CHANNEL.BGM, 0, true);
         
-        MonoSingleton<AudioManager>.Instance.PauseChannel(3, 0.0f);
+        MonoSingleton<AudioManager>.Instance.PauseChannel(CHANNEL.BGM_LOOP, 0.0f);
 
         // CheckNoAds ignores its argument and re-reads the purchase state, so the value passed has
         // no effect.
@@ -210,8 +210,8 @@ public class StartScreen : XPBarScreen
     
     private void HandleShowRateApp()
     {
-        GameObject ratePrefab = Instantiate(m_ratePopUpPrefab) as GameObject;
-        ratePrefab.transform.SetParent(gameObject.transform, false);
+        GameObject ratePopUp = Instantiate(m_ratePopUpPrefab);
+        ratePopUp.transform.SetParent(gameObject.transform, false);
     }
 
 
@@ -300,8 +300,8 @@ public class StartScreen : XPBarScreen
         if (granted)
         {
             MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_PRESSED_AR);
-            ChallengeScreen endlessScreen = SpillzScreenManager.PushScreen(ScreenID.CHALLENGES_SCREEN, false) as ChallengeScreen;
-            endlessScreen.SetARChallenges(true);
+            ChallengeScreen challengeScreen = SpillzScreenManager.PushScreen(ScreenID.CHALLENGES_SCREEN, false) as ChallengeScreen;
+            challengeScreen.SetARChallenges(true);
         }
         else
         {
