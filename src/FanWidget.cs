@@ -289,7 +289,7 @@ public class FanWidget : SpillzBaseBehaviour
     {
         // These conditions silence the fan at once with no fade and reset the fade level to zero.
         if (MonoSingleton<AudioManager>.Instance.SFXEnabled == false
-			|| MonoSingleton<AudioManager>.Instance.GetChannel(3).GetChannelPaused() == true
+			|| MonoSingleton<AudioManager>.Instance.GetChannel(CHANNEL.BGM_LOOP).GetChannelPaused() == true
 			|| Time.timeScale == 0.0f)
         {
             m_fanVolume = 0.0f;

@@ -29,12 +29,12 @@ public class FtueMessageBox : SpillzBaseBehaviour
         m_closedCallback = closedCallback;
         m_closeButtonObject.SetActive(showClose);
         
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_MESSAGE_APPEARS, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_MESSAGE_APPEARS, CHANNEL.UI);
     }
 
     public void OnClosePress()
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_CLOSE_MESSAGE, 2);
+        MonoSingleton<AudioManager>.Instance.PlayOneShot(SFX_CLOSE_MESSAGE, CHANNEL.UI);
 
         // The box never hides itself here; closing is left to the callback, and a null callback
         // only plays the sound.
