@@ -71,7 +71,7 @@ public class CameraTracker : BaseBehaviour
 
 		// A screen taller than 1.8 height per width, for example 2436 x 1125 at about 2.17, gets
 		// m_tallScreenCameraSize.
-		float screenRatio = (float)UnityEngine.Screen.height / (float)UnityEngine.Screen.width;
+		float screenRatio = (float)UnityEngine.Screen.height / UnityEngine.Screen.width;
 
 		if (screenRatio > 1.8f)
 		{
@@ -166,7 +166,7 @@ public class CameraTracker : BaseBehaviour
 	{
 		// Need to do ratio manipulation because width is different now
 
-		float screenRatio = (float)UnityEngine.Screen.height / (float)UnityEngine.Screen.width;
+		float screenRatio = (float)UnityEngine.Screen.height / UnityEngine.Screen.width;
 		float baseRatio = BASE_CANVAS_SIZE_Y / BASE_CANVAS_SIZE_X;
 
 		float newOrthRes = BASE_ORTHOGRAPHIC_SIZE;

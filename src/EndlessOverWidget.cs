@@ -136,7 +136,7 @@ public class EndlessOverWidget : BaseBehaviour
             if (xpsSettings.xpSystemOn == true && MonoSingleton<XPManager>.Instance.HasUserHitLevelCap() == false)
             {
                 // Computed before the zero check, for example 7 XP gives 14. Odd results round up.
-                int xpToGiveifDoubled = Mathf.CeilToInt((float)m_xpToGive * XP_DOUBLE_REWARD);
+                int xpToGiveifDoubled = Mathf.CeilToInt(m_xpToGive * XP_DOUBLE_REWARD);
                 // With no XP to award, the button is left as Configure set it and no level-up
                 // event is sent.
                 if (m_xpToGive <= 0)

@@ -16,7 +16,7 @@ public class ExplodingShape : Shape {
 	}
 	private void MakeExplosionVFX() {
 		if(m_vfxPrefab != null) { 
-			ExplosionVFX vfx = Instantiate(m_vfxPrefab, transform.parent, false) as ExplosionVFX;
+			ExplosionVFX vfx = Instantiate(m_vfxPrefab, transform.parent, false);
              vfx.transform.position = transform.position;
             SpillzGameSettings settings = SpillzGameSettingsManager.Instance.GetGameSettings();
             SpillzGameSettings.GamePlaySettings play = settings.gamePlaySettings;
