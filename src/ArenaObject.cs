@@ -107,8 +107,7 @@ public class ArenaObject : BaseBehaviour
 
                             if (m_shapeType == shapeDef)
                             {
-                                ArenaObject arenaObj = go.GetComponent<ArenaObject>();
-                                return arenaObj;
+                                return go.GetComponent<ArenaObject>();
                             }
                         }
                         else
@@ -121,8 +120,7 @@ public class ArenaObject : BaseBehaviour
 
                             if (m_shapeType == knubDef)
                             {
-                                ArenaObject arenaObj = go.GetComponent<ArenaObject>();
-                                return arenaObj;
+                                return go.GetComponent<ArenaObject>();
                             }
                         }
                     }
@@ -130,8 +128,7 @@ public class ArenaObject : BaseBehaviour
             }
             else
             {
-                ArenaObject shape = gameObject.GetComponent<ArenaObject>();
-                return shape;
+                return gameObject.GetComponent<ArenaObject>();
             }
 
             return null;

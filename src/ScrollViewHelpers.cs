@@ -28,7 +28,6 @@ public class ScrollViewHelpers : MonoBehaviour
                 m_scrollingToPos = false;
             }
 
-            Vector3 cLocPos = m_scrollView.content.localPosition;
             Vector2 newPos = Vector2.Lerp(m_scrollToStartPos, m_scrollToEndPos, m_scrollToLerpTime);
             // Assigning a Vector2 to localPosition sets z to 0.
             m_scrollView.content.localPosition = newPos;

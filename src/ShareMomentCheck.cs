@@ -44,10 +44,9 @@ public class ShareMomentCheck
                 {
                     delayed += m_ballsHistory.Length;
                 }
-                int index = m_index;
                 // After the increment, m_index is the oldest sample. With inFrames 30 and delay
                 // 10, the drop is measured from 39 frames ago to 10 frames ago.
-                m_ballsLost = m_ballsHistory[index] - m_ballsHistory[delayed];
+                m_ballsLost = m_ballsHistory[m_index] - m_ballsHistory[delayed];
             }
             else
             {
