@@ -298,10 +298,10 @@ public class EndlessArena : Arena {
 	//Coroutine to animate the removal of all blocks in the arena using a event queue
 	public IEnumerator DestroyActiveBlocks(bool isEndless) {
 
-		CameraTracker m_camera = MonoSingleton<LevelManager>.Instance.GetCameraTracker();
+		CameraTracker cameraTracker = MonoSingleton<LevelManager>.Instance.GetCameraTracker();
 		// On-screen tracking stays off until OnSpawnFinished turns it back on,
 		// ENDLESS_KILL_BALL_WAIT_TIME seconds after the new balls spawn.
-		m_camera.SetOnScreenEnabled(false);
+		cameraTracker.SetOnScreenEnabled(false);
 		//The Y position of the bottom most block
 		Vector3 bottomBlockPos = m_bottomBlock.transform.position;
 		Vector3 localBottomBlockPos = m_bottomBlock.transform.localPosition;
@@ -360,14 +360,14 @@ public class EndlessArena : Arena {
 		// The new cup sits CUP_SPAWN_HEIGHT above the top of the rebuilt stack.
 		m_cup.transform.localPosition = new Vector3(0, lastBlock.transform.localPosition.y + lastBlock.GetHeight() + CUP_SPAWN_HEIGHT, 0);
 
-		m_camera.SnapToCup();
+		cameraTracker.SnapToCup();
 	}
 
 	//Coroutine to re-enable the camera after the delay is finished
 	public IEnumerator OnSpawnFinished() {
 		yield return new WaitForSeconds(ENDLESS_KILL_BALL_WAIT_TIME);
-		CameraTracker m_camera = MonoSingleton<LevelManager>.Instance.GetCameraTracker();
-		m_camera.SetOnScreenEnabled(true);
+		CameraTracker cameraTracker = MonoSingleton<LevelManager>.Instance.GetCameraTracker();
+		cameraTracker.SetOnScreenEnabled(true);
 	}
 
 	protected override void Update() {
@@ -396,7 +396,7 @@ public class EndlessArena : Arena {
 	//Generate a new block from using the available blocks
 	private EndlessBlock GenerateBlock() {
 		//Default block difficulty
-		int blockToGenerate = 0;
+		int difficulty = 0;
 		float distance = GetDistance();
 		for(int i = 0; i < m_gameSettings.endlessSettings.difficulties.Length; i++) {
 			if(distance >= m_gameSettings.endlessSettings.difficulties[i].milestone) {
@@ -412,7 +412,7 @@ public class EndlessArena : Arena {
 					// as the difficulty key.
 					summedNorm += m_gameSettings.endlessSettings.difficulties[i].probabilities[j] / summedProbs;
 					if(seed <= summedNorm) {
-						blockToGenerate = j;
+						difficulty = j;
 						break;
 					}
 				}
@@ -421,8 +421,8 @@ public class EndlessArena : Arena {
 		}
 		EndlessBlock[] blocks = m_blocks;
 		// Falls back to every block when no block has the chosen difficulty.
-		if(m_sortedBlocks.ContainsKey(blockToGenerate)) {
-			blocks = m_sortedBlocks[blockToGenerate].ToArray();
+		if(m_sortedBlocks.ContainsKey(difficulty)) {
+			blocks = m_sortedBlocks[difficulty].ToArray();
 		}
 		EndlessBlock block = Instantiate(blocks[Random.Range(0, blocks.Length)], m_levelContainer, false);
 		block.SetEndlessArena(this);
@@ -450,21 +450,21 @@ public class EndlessArena : Arena {
 			cutOffPoint += dPos;
 			MoveCupAndBalls(balls, dPos);
 			Shape [] shapes = m_levelContainer.GetComponentsInChildren<Shape>();
-			foreach(Shape a in shapes) {
-				if(a != null && a.gameObject.activeSelf) {
+			foreach(Shape shape in shapes) {
+				if(shape != null && shape.gameObject.activeSelf) {
 					// Height is measured relative to m_startY. Adding half the shape's height
 					// below gives its top edge.
-					float height = a.transform.position.y - m_startY;
+					float height = shape.transform.position.y - m_startY;
 					// Shapes must carry a RectTransform, or this cast throws.
-					RectTransform rT = (RectTransform) a.transform;
-					Vector3[] v = new Vector3[4];
-					rT.GetWorldCorners(v);
+					RectTransform rect = (RectTransform) shape.transform;
+					Vector3[] corners = new Vector3[4];
+					rect.GetWorldCorners(corners);
 					// Corners 0 and 2 are bottom-left and top-right, so their y difference is the
 					// shape's height.
-					float shapeHeight = Mathf.Abs (v [0].y - v [2].y);
+					float shapeHeight = Mathf.Abs (corners [0].y - corners [2].y);
 					height += shapeHeight/2;
 					if(height > cutOffPoint) {
-						a.Tapped(false);
+						shape.Tapped(false);
 					}
 				}
 
