@@ -441,7 +441,7 @@ public class EndlessArena : Arena {
 		//numMetres is the number of metres below the cup at which we want to stop popping shapes, DESCENT_KILL_SHAPES_OFFSET is just to 
 		//make a little bit of space around the cup.
 		float cutOffPoint = -DESCENT_KILL_SHAPES_OFFSET;
-		numMetres += 2;
+		numMetres += DESCENT_KILL_SHAPES_OFFSET;
 		do {
 			yield return null;
 			// Unscaled time keeps the sweep moving while the time scale is paused. The cup and
