@@ -174,9 +174,9 @@ public class BossHand : BaseBehaviour
         }
 
         // Gets a number between 0 and the sum of the probabilities
-        float num = Random.Range(0, sum);
+        float roll = Random.Range(0, sum);
 
-        // Runs through array and gets the index of the element that surpasses or equals the num
+        // Runs through array and gets the index of the element that surpasses or equals the roll
         // That's how many blocks we're going to target
         int amount = 0;
         sum = 0;
@@ -185,7 +185,7 @@ public class BossHand : BaseBehaviour
             sum += m_destroyProbabilities[i];
             amount = i + 1;
 
-            if (sum > num)
+            if (sum > roll)
             {
                 return amount;
             }

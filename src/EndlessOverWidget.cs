@@ -194,10 +194,10 @@ public class EndlessOverWidget : BaseBehaviour
     {
         GameSettings gameSettings = MonoSingleton<GameSettingsManager>.Instance.GetGameSettings();
         GameSettings.XPSystemSettings xpsSettings = gameSettings.xpSystemSettings;
-        // The integer max is exclusive, so n is 1 to 99. A percentage of 0 never shows the button;
-        // 99 or more always does.
-        int n = Random.Range(1, PERCENT);
-        if (n <= xpsSettings.xpDoubleButtonShowPercentage)
+        // The integer max is exclusive, so roll is 1 to 99. A percentage of 0 never shows the
+        // button; 99 or more always does.
+        int roll = Random.Range(1, PERCENT);
+        if (roll <= xpsSettings.xpDoubleButtonShowPercentage)
         {
             return true;
         }

@@ -272,11 +272,11 @@ public class FanWidget : SpillzBaseBehaviour
             {
                 float width = Screen.width;
                 Vector2 cupForcePos = Camera.main.WorldToScreenPoint(m_cupInZone.position);
-                // a is the cup's horizontal screen fraction. At the left edge it gets full
-                // m_maxForceCup, at the right edge full drop-off force, and mid-screen half of
-                // each. Off-screen positions extrapolate past these.
-                float a = cupForcePos.x / width;
-                Vector2 force = m_maxForceCup * (1.0f - a) + m_maxForceCupDropOff * a;
+                // screenFraction is the cup's horizontal screen fraction. At the left edge it gets
+                // full m_maxForceCup, at the right edge full drop-off force, and mid-screen half
+                // of each. Off-screen positions extrapolate past these.
+                float screenFraction = cupForcePos.x / width;
+                Vector2 force = m_maxForceCup * (1.0f - screenFraction) + m_maxForceCupDropOff * screenFraction;
                 Vector2 pos = transform.position;
                 // Applied at the fan's position rather than the cup's centre, so the cup also gets
                 // torque.

@@ -168,9 +168,9 @@ public class Shape : ArenaObject
         {
             // Without a child particle system, renderer or colliders, a "VFX" prefab from
             // Resources is spawned at the shape's position instead.
-            GameObject clone = Resources.Load("VFX") as GameObject;
-            GameObject cloneGO = Instantiate(clone, transform.parent, false);
-            cloneGO.transform.position = transform.position;
+            GameObject prefab = Resources.Load("VFX") as GameObject;
+            GameObject clone = Instantiate(prefab, transform.parent, false);
+            clone.transform.position = transform.position;
             Destroy(gameObject);
         }
 
