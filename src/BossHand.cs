@@ -64,7 +64,7 @@ public class BossHand : BaseBehaviour
 
         // Handlers are added here and removed in OnDestroy, so Configure runs once per hand to
         // keep them paired.
-        GameplayEvents.SetInteraction += CanInteract;
+        GameplayEvents.SetInteraction += HandleInteraction;
         AdEvents.AdShown += SetActive;
         AdEvents.AdStartedShow += SetInActive;
 
@@ -79,7 +79,7 @@ public class BossHand : BaseBehaviour
 
     protected override void OnDestroy()
     {
-        GameplayEvents.SetInteraction -= CanInteract;
+        GameplayEvents.SetInteraction -= HandleInteraction;
         AdEvents.AdShown -= SetActive;
         AdEvents.AdStartedShow -= SetInActive;
 
@@ -106,7 +106,7 @@ public class BossHand : BaseBehaviour
         }
     }
 
-    private void CanInteract(bool active)
+    private void HandleInteraction(bool active)
     {
         if (active)
         {
