@@ -64,7 +64,7 @@ public class BossHand : BaseBehaviour
 
         // Handlers are added here and removed in OnDestroy, so Configure runs once per hand to
         // keep them paired.
-        GameplayEvents.SetInteraction += CanInteract;
+        GameplayEvents.SetInteraction += HandleInteraction;
         AdEvents.AdShown += SetActive;
         AdEvents.AdStartedShow += SetInActive;
 
@@ -79,7 +79,7 @@ public class BossHand : BaseBehaviour
 
     protected override void OnDestroy()
     {
-        GameplayEvents.SetInteraction -= CanInteract;
+        GameplayEvents.SetInteraction -= HandleInteraction;
         AdEvents.AdShown -= SetActive;
         AdEvents.AdStartedShow -= SetInActive;
 
@@ -106,7 +106,7 @@ public class BossHand : BaseBehaviour
         }
     }
 
-    private void CanInteract(bool active)
+    private void HandleInteraction(bool active)
     {
         if (active)
         {
@@ -174,9 +174,9 @@ public class BossHand : BaseBehaviour
         }
 
         // Gets a number between 0 and the sum of the probabilities
-        float num = Random.Range(0, sum);
+        float roll = Random.Range(0, sum);
 
-        // Runs through array and gets the index of the element that surpasses or equals the num
+        // Runs through array and gets the index of the element that surpasses or equals the roll
         // That's how many blocks we're going to target
         int amount = 0;
         sum = 0;
@@ -185,7 +185,7 @@ public class BossHand : BaseBehaviour
             sum += m_destroyProbabilities[i];
             amount = i + 1;
 
-            if (sum > num)
+            if (sum > roll)
             {
                 return amount;
             }

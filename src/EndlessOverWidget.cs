@@ -136,7 +136,7 @@ public class EndlessOverWidget : BaseBehaviour
             if (xpsSettings.xpSystemOn == true && MonoSingleton<XPManager>.Instance.HasUserHitLevelCap() == false)
             {
                 // Computed before the zero check, for example 7 XP gives 14. Odd results round up.
-                int xpToGiveifDoubled = Mathf.CeilToInt((float)m_xpToGive * XP_DOUBLE_REWARD);
+                int xpToGiveifDoubled = Mathf.CeilToInt(m_xpToGive * XP_DOUBLE_REWARD);
                 // With no XP to award, the button is left as Configure set it and no level-up
                 // event is sent.
                 if (m_xpToGive <= 0)
@@ -194,10 +194,10 @@ public class EndlessOverWidget : BaseBehaviour
     {
         GameSettings gameSettings = MonoSingleton<GameSettingsManager>.Instance.GetGameSettings();
         GameSettings.XPSystemSettings xpsSettings = gameSettings.xpSystemSettings;
-        // The integer max is exclusive, so n is 1 to 99. A percentage of 0 never shows the button;
-        // 99 or more always does.
-        int n = Random.Range(1, PERCENT);
-        if (n <= xpsSettings.xpDoubleButtonShowPercentage)
+        // The integer max is exclusive, so roll is 1 to 99. A percentage of 0 never shows the
+        // button; 99 or more always does.
+        int roll = Random.Range(1, PERCENT);
+        if (roll <= xpsSettings.xpDoubleButtonShowPercentage)
         {
             return true;
         }

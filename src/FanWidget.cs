@@ -272,11 +272,11 @@ public class FanWidget : SpillzBaseBehaviour
             {
                 float width = Screen.width;
                 Vector2 cupForcePos = Camera.main.WorldToScreenPoint(m_cupInZone.position);
-                // a is the cup's horizontal screen fraction. At the left edge it gets full
-                // m_maxForceCup, at the right edge full drop-off force, and mid-screen half of
-                // each. Off-screen positions extrapolate past these.
-                float a = cupForcePos.x / width;
-                Vector2 force = m_maxForceCup * (1.0f - a) + m_maxForceCupDropOff * a;
+                // screenFraction is the cup's horizontal screen fraction. At the left edge it gets
+                // full m_maxForceCup, at the right edge full drop-off force, and mid-screen half
+                // of each. Off-screen positions extrapolate past these.
+                float screenFraction = cupForcePos.x / width;
+                Vector2 force = m_maxForceCup * (1.0f - screenFraction) + m_maxForceCupDropOff * screenFraction;
                 Vector2 pos = transform.position;
                 // Applied at the fan's position rather than the cup's centre, so the cup also gets
                 // torque.
@@ -289,7 +289,7 @@ public class FanWidget : SpillzBaseBehaviour
     {
         // These conditions silence the fan at once with no fade and reset the fade level to zero.
         if (MonoSingleton<AudioManager>.Instance.SFXEnabled == false
-			|| MonoSingleton<AudioManager>.Instance.GetChannel(3).GetChannelPaused() == true
+			|| MonoSingleton<AudioManager>.Instance.GetChannel(CHANNEL.BGM_LOOP).GetChannelPaused() == true
 			|| Time.timeScale == 0.0f)
         {
             m_fanVolume = 0.0f;
