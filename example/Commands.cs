@@ -198,9 +198,9 @@ public static class Commands
 				}
 			}
 		}
-		LevelManager levels = LevelManager.Instance;
-		text.Append("mode " + levels.GetGameMode() + ", level " + levels.GetCurrentLevelIndex());
-		if (levels.GetGameMode() != LevelManager.GameMode.NUM && levels.GetGameMode() != LevelManager.GameMode.MENU)
+		LevelManager levelManager = LevelManager.Instance;
+		text.Append("mode " + levelManager.GetGameMode() + ", level " + levelManager.GetCurrentLevelIndex());
+		if (levelManager.GetGameMode() != LevelManager.GameMode.NUM && levelManager.GetGameMode() != LevelManager.GameMode.MENU)
 		{
 			Cup cup = EngineHost.LiveObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Cup>()).LastOrDefault(c => c != null);
 			if (cup != null)

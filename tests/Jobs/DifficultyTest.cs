@@ -12,8 +12,8 @@ public class DifficultyTest : JobTest
     public void WinAndLoseStreaksMoveTheDifficulty()
     {
         PastTutorial();
-        LevelManager levels = LevelManager.Instance;
-        Assert.Equal(1, levels.CurrentDifficultyLevel());
+        LevelManager levelManager = LevelManager.Instance;
+        Assert.Equal(1, levelManager.CurrentDifficultyLevel());
         Run(Plays.OpenMap);
         for (int win = 0; win < 2; win++)
         {
@@ -21,7 +21,7 @@ public class DifficultyTest : JobTest
             Run(Plays.Win);
             Run(Plays.QuitAfterWin);
         }
-        Assert.Equal(2, levels.CurrentDifficultyLevel());
+        Assert.Equal(2, levelManager.CurrentDifficultyLevel());
 
         m_log.Clear();
         StartLevel(21);
@@ -32,7 +32,7 @@ public class DifficultyTest : JobTest
             Run(Plays.Lose);
             Run("press GameplayScreen.OnGameOverRetryPressed", "wait 1");
         }
-        Assert.Equal(1, levels.CurrentDifficultyLevel());
+        Assert.Equal(1, levelManager.CurrentDifficultyLevel());
         AssertBallsAndCupAt(1f, 0f);
         Assert.Empty(EngineHost.Exceptions);
     }
