@@ -85,9 +85,7 @@ public class S3Manager : MonoSingleton<S3Manager>
 
 	public static string GetApplicationVersion()
     {
-		string version = "1.1.8.3542";
-
-		return version;
+		return Utils.EmbededVersion.Version;
     }
 
 	/// <summary>
