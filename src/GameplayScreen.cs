@@ -896,10 +896,10 @@ public class GameplayScreen : XPBarScreen, LeaderboardServer.IDelegate
             // time-out runs only once.
             if (m_challengeTimer >= 0)
             {
-                // The visual warning starts at 10 seconds left, a fixed figure that does not
-                // follow m_warningTimer. The flag stops it replaying every frame, and Configure
-                // clears it for the next play.
-                if (m_challengeTimer <= 10 && !m_tenSecondsWarningShown)
+                // The visual warning starts at WARNING_START seconds left, a fixed figure that
+                // does not follow m_warningTimer. The flag stops it replaying every frame, and
+                // Configure clears it for the next play.
+                if (m_challengeTimer <= WARNING_START && !m_tenSecondsWarningShown)
                 {
                     ShowWarning();
                 }
