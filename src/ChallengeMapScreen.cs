@@ -483,17 +483,17 @@ public class ChallengeMapScreen : XPBarScreen, CupSelectionWidget.IDelegate
 
     private GameObject GetThemeCup()
     {
-        SpillzInventoryItemAccessor go = null;
+        SpillzInventoryItemAccessor itemAccessor = null;
 
         //get the current cup
-        go = (SpillzInventoryItemAccessor)MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory(CUP_THEME_CATEGORY);
+        itemAccessor = (SpillzInventoryItemAccessor)MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory(CUP_THEME_CATEGORY);
 
-        if (go == null)
+        if (itemAccessor == null)
         {
             return null;
         }
 
-        return go.themeItem;
+        return itemAccessor.themeItem;
     }
 
     public void OnMouseDown()
